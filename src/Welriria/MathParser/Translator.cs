@@ -1,0 +1,48 @@
+using System;
+using System.Collections.Generic;
+
+namespace Welriria.MathParser
+{
+	/// <summary>
+	/// Responsible for getting translated error messages.
+	/// </summary>
+	internal class Translator
+	{
+		public Dictionary<string, string> res;
+
+        public Translator(Dictionary<string, string> strings)
+		{
+			res = strings;
+		}
+
+		/// <summary>
+		/// A missing key, or one mapped to null, returns the key itself, so callers always get
+		/// text.
+		/// </summary>
+		public string getMessage(string key)
+		{
+			try
+			{
+				string res = this.res[key];
+				if (res == null) res = key;
+				return res;
+			}
+			catch (Exception)
+			{
+				return key;
+			}
+		}
+
+		public string getMessage(string key, string param)
+		{
+			string res = getMessage(key);
+			// The text found is used as a composite format string with the parameter as {0}.
+			return string.Format(res, param);
+		}
+		public string getMessage(string key, string param0, string param1)
+		{
+			string res = getMessage(key);
+			return string.Format(res, param0, param1);
+		}
+	}
+}
