@@ -100,6 +100,15 @@ namespace MigrationSupport
             // Text comparison makes the pattern match ignore case: "ABC" is Like "a*".
             return LikeOperator.LikeString(left.ToString(), right.ToString(), Microsoft.VisualBasic.CompareMethod.Text);
         }
+        public static bool Like(this string left, string right)
+        {
+            // Binary comparison: the pattern match is case-sensitive.
+            return LikeOperator.LikeString(left, right, Microsoft.VisualBasic.CompareMethod.Binary);
+        }
+        public static bool IsObject(this object Expression)
+        {
+            return Utils.IsObject(Expression);
+        }
         public static int InStr(this string String1, string String2, int Start = 0, StringComparison Compare = StringComparison.CurrentCulture)
         {
             // The StringComparison value is cast straight to CompareMethod, so CurrentCulture (0)

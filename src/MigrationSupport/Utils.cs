@@ -67,6 +67,65 @@ namespace MigrationSupport
             return Environment.CommandLine;
         }
 
+        /// <summary>
+        /// Raises the error, as Basic's Err.Raise does: the exception carries the number, which
+        /// ResumeNext records in GlobalException.
+        /// </summary>
+        public static void RaiseGlobalException(int number, string source, string description)
+        {
+            Exception excp = new Exception(description) { Source = source };
+            excp.Data["Number"] = number;
+            throw excp;
+        }
+
+        /// <summary>
+        /// Reads what SaveSetting stored, or Default when nothing is stored under the key.
+        /// </summary>
+        public static string GetSetting(string AppName, string Section, string Key, string Default)
+        {
+            return Microsoft.VisualBasic.Interaction.GetSetting(AppName, Section, Key, Default);
+        }
+
+        /// <summary>
+        /// A late-bound collection, walked with foreach.
+        /// </summary>
+        public static System.Collections.IEnumerable LateCollection(object Obj)
+        {
+            return (System.Collections.IEnumerable)Obj;
+        }
+
+        /// <summary>
+        /// Basic's StrConv to and from one byte per character (ISO-8859-1; other characters
+        /// become "?"). The one-byte form is kept in a string, a character per byte.
+        /// </summary>
+        private static readonly System.Text.Encoding OneBytePerChar = System.Text.Encoding.GetEncoding(28591);
+
+        public static string FromUnicode(string Str, int LocaleID)
+        {
+            return ByteArrayToStr(OneBytePerChar.GetBytes(Str));
+        }
+
+        public static string ToUnicode(string Str, int LocaleID)
+        {
+            return OneBytePerChar.GetString(StrToByteArray(Str));
+        }
+
+        public static byte[] StrToByteArray(string Str)
+        {
+            byte[] bytes = new byte[Str.Length];
+            for (int i = 0; i < Str.Length; i++)
+                bytes[i] = (byte)Str[i];
+            return bytes;
+        }
+
+        public static string ByteArrayToStr(byte[] Bytes)
+        {
+            char[] chars = new char[Bytes.Length];
+            for (int i = 0; i < Bytes.Length; i++)
+                chars[i] = (char)Bytes[i];
+            return new string(chars);
+        }
+
         public static string Format(object Value, string FmtSpec)
         {
             return Microsoft.VisualBasic.Strings.Format(Value, FmtSpec);

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
+using MigrationSupport;
 using static MigrationSupport.SystemExtensions;
 
 namespace telroRia
@@ -408,10 +409,10 @@ namespace telroRia
                                     if (QUAVEZACollections.ItemExist_bln((Microsoft.VisualBasic.Collection)CurrSet["NUMNameCol"], colFunctionBreakOutCol["SELECTOR"]))
                                     {
                                         string OldVariableName = "";
-                                        OldVariableName = ToStr(colFunctionBreakOutCol["VARIABLE"]);
+                                        OldVariableName = SystemExtensions.ToStr(colFunctionBreakOutCol["VARIABLE"]);
 
                                         string NewSelectorName = "";
-                                        NewSelectorName = ToStr(colFunctionBreakOutCol["SELECTOR"]);
+                                        NewSelectorName = SystemExtensions.ToStr(colFunctionBreakOutCol["SELECTOR"]);
                                         eVSMNVUHideShow.AddKeyedProperty(colFunctionBreakOutCol, NewSelectorName, "VARIABLE", true, false);
                                         eVSMNVUHideShow.AddKeyedProperty(colFunctionBreakOutCol, OldVariableName, "SELECTOR", true, false);
                                     }
@@ -425,12 +426,12 @@ namespace telroRia
                                     // A "Var.Member" variable is split at its first dot. For
                                     // example, "Cycle Time.P1" gives VARIABLE "Cycle Time" and
                                     // product-member "P1".
-                                    if (Operators.LikeString(ToStr(colFunctionBreakOutCol["VARIABLE"]), "*.*", CompareMethod.Text))     // must be tag.var
+                                    if (Operators.LikeString(SystemExtensions.ToStr(colFunctionBreakOutCol["VARIABLE"]), "*.*", CompareMethod.Text))     // must be tag.var
                                     {
                                         string sVarFromFunnyTagVar = "";
                                         string sProdMemberTerm = "";
-                                        sVarFromFunnyTagVar = Strings.Left(ToStr(colFunctionBreakOutCol["VARIABLE"]), Strings.InStr(ToStr(colFunctionBreakOutCol["VARIABLE"]), ".", CompareMethod.Text) - 1);
-                                        sProdMemberTerm = Strings.Mid(ToStr(colFunctionBreakOutCol["VARIABLE"]), Strings.Len(sVarFromFunnyTagVar) + 2);
+                                        sVarFromFunnyTagVar = Strings.Left(SystemExtensions.ToStr(colFunctionBreakOutCol["VARIABLE"]), Strings.InStr(SystemExtensions.ToStr(colFunctionBreakOutCol["VARIABLE"]), ".", CompareMethod.Text) - 1);
+                                        sProdMemberTerm = Strings.Mid(SystemExtensions.ToStr(colFunctionBreakOutCol["VARIABLE"]), Strings.Len(sVarFromFunnyTagVar) + 2);
                                         sProdMemberTerm = Strings.Trim(sProdMemberTerm);
                                         // The split is skipped when the full dotted name is itself
                                         // a known variable. It also needs the part before the dot
@@ -663,9 +664,9 @@ namespace telroRia
             {
                 ThisArgObj = (Microsoft.VisualBasic.Collection)oArg;
                 nArgsCtr = nArgsCtr + 1;
-                sFuncMessage = sFuncMessage + (nArgsCtr > 1 ? ";" : "") + " " + ToStr(ThisArgObj["name"]);
+                sFuncMessage = sFuncMessage + (nArgsCtr > 1 ? ";" : "") + " " + SystemExtensions.ToStr(ThisArgObj["name"]);
             }
-            if (QUAVEZAText.CBoolU(ToStr(colFuncArgObj["mult-prod-enabled"])))
+            if (QUAVEZAText.CBoolU(SystemExtensions.ToStr(colFuncArgObj["mult-prod-enabled"])))
             {
                 sFuncMessage = sFuncMessage + "; Opt MFunc";
             }
@@ -683,7 +684,7 @@ namespace telroRia
             }
             else if (colArgsLocal.Count > ((Microsoft.VisualBasic.Collection)colFuncArgObj["args"]).Count)
             {
-                if (QUAVEZAText.CBoolU(ToStr(colFuncArgObj["mult-prod-enabled"])))
+                if (QUAVEZAText.CBoolU(SystemExtensions.ToStr(colFuncArgObj["mult-prod-enabled"])))
                 {
                     // A function that allows a multi-product function takes exactly one extra
                     // trailing argument. That argument is checked as MPFUNC. Two or more extra
@@ -724,16 +725,16 @@ namespace telroRia
             {
                 // Arguments are matched by position: the i-th typed argument goes with the i-th
                 // catalogue entry.
-                sVar = ToStr(colArgsLocal[i]);
-                if (!Operators.LikeString(ToStr(thecol["key"]), "UNIT", CompareMethod.Text))
+                sVar = SystemExtensions.ToStr(colArgsLocal[i]);
+                if (!Operators.LikeString(SystemExtensions.ToStr(thecol["key"]), "UNIT", CompareMethod.Text))
                 {
-                    switch (ToStr(thecol["key"]))
+                    switch (SystemExtensions.ToStr(thecol["key"]))
                     {
                         case "SKIP":
                             {
                                 if (!Operators.LikeString(sVar, "SKIP", CompareMethod.Text) && !Operators.LikeString(sVar, "APPLY", CompareMethod.Text))
                                 {
-                                    sError = "Error in " + sFuncName + " function. '" + ToStr(thecol["name"]) + "' must be 'SKIP' or 'APPLY'";
+                                    sError = "Error in " + sFuncName + " function. '" + SystemExtensions.ToStr(thecol["name"]) + "' must be 'SKIP' or 'APPLY'";
                                     return nRetval;
                                 }
 
@@ -773,10 +774,10 @@ namespace telroRia
                     // loop continues.
                     if (sVar == "")
                     {
-                        sError = "Error in " + sFuncName + " function. '" + ToStr(thecol["name"]) + "' cannot be blank";
+                        sError = "Error in " + sFuncName + " function. '" + SystemExtensions.ToStr(thecol["name"]) + "' cannot be blank";
                     }
 
-                    eVSMNVUHideShow.AddKeyedProperty(FuncObj, sVar, ToStr(thecol["key"]), true, true);
+                    eVSMNVUHideShow.AddKeyedProperty(FuncObj, sVar, SystemExtensions.ToStr(thecol["key"]), true, true);
                 }
                 else // unit is really unit & dunit jammed together .. so break them out for easy access
                 {
@@ -907,10 +908,10 @@ namespace telroRia
                 int upperBound = Information.UBound(Args_Name_Then_Key);
                 for (i = Information.LBound(Args_Name_Then_Key); i <= upperBound; i++)
                 {
-                    sKeyName = ToStr(Args_Name_Then_Key[i]);
+                    sKeyName = SystemExtensions.ToStr(Args_Name_Then_Key[i]);
                     // This reads the key that pairs with the name. An odd number of items would
                     // index past the end of the array.
-                    sKey = ToStr(Args_Name_Then_Key[i + 1]);
+                    sKey = SystemExtensions.ToStr(Args_Name_Then_Key[i + 1]);
                     i += 1; // increment by 2 as we're using name then key as parameter names
                     if (!QUAVEZACollections.ItemExist_bln(col, sKey))
                     {
@@ -1010,7 +1011,7 @@ namespace telroRia
                     foreach (var i in BaseCol)
                     {
                         foreach (var j in ExtCol)
-                            QUAVEZACollections.AddItemToCollection(temp_col, Strings.Mid(ToStr(i), 1, 1) + ToStr(j) + Strings.Mid(ToStr(i), 3), Strings.Mid(ToStr(i), 1, 1) + ToStr(j) + Strings.Mid(ToStr(i), 3), false, false);
+                            QUAVEZACollections.AddItemToCollection(temp_col, Strings.Mid(SystemExtensions.ToStr(i), 1, 1) + SystemExtensions.ToStr(j) + Strings.Mid(SystemExtensions.ToStr(i), 3), Strings.Mid(SystemExtensions.ToStr(i), 1, 1) + SystemExtensions.ToStr(j) + Strings.Mid(SystemExtensions.ToStr(i), 3), false, false);
                     }
                     nRetval = temp_col;
                 }

@@ -1,10 +1,6 @@
 using System;
 using System.Linq;
 using Microsoft.VisualBasic;
-using GKIErrorLib;
-using GKITextLib;
-using GKICollectionsLib;
-using eVSMCalculator;
 
 namespace telroRia
 {
@@ -126,7 +122,7 @@ namespace telroRia
 
         }
 		/// <summary>
-		/// Matches each end with GKIText.LikeStr_bln and returns the first edge found. Edge is left
+		/// Matches each end with QUAVEZAText.LikeStr_bln and returns the first edge found. Edge is left
 		/// as passed when nothing matches.
 		/// </summary>
 		public bool EdgeExists_bln(string FromUnit, string ToUnit, ref clsUnitEdge Edge)
@@ -137,7 +133,7 @@ namespace telroRia
 			Template = null;
 			foreach (clsUnitEdge Template_loopVariable in Edges) {
 				Template = Template_loopVariable;
-				if (GKIText.LikeStr_bln(Template.FromUnit.Unit, FromUnit) && GKIText.LikeStr_bln(Template.ToUnit.Unit, ToUnit)) {
+				if (QUAVEZAText.LikeStr_bln(Template.FromUnit.Unit, FromUnit) && QUAVEZAText.LikeStr_bln(Template.ToUnit.Unit, ToUnit)) {
 					Edge = Template;
 					functionReturnValue = true;
 					break;
@@ -160,7 +156,7 @@ namespace telroRia
             bool Found = false;
 
             // Matching units leave Value as is without touching the graph or the caches.
-            if (GKIText.LikeStr_bln(FromUnit, ToUnit))
+            if (QUAVEZAText.LikeStr_bln(FromUnit, ToUnit))
             {
                 return functionReturnValue;
             }
@@ -176,11 +172,11 @@ namespace telroRia
             {
                 if (AssocShape == null)
                 {
-                    GKIError.ShowWarningNoShape("Incompatible units: " + FromUnit + ", " + ToUnit, "", "", false, "Exiting the Function", MigrationSupport.Utils.MsgBoxStyle.Exclamation, "eVSM Warning", "Problem");
+                    QUAVEZAError.ShowWarningNoShape("Incompatible units: " + FromUnit + ", " + ToUnit, "", "", false, "Exiting the Function", MigrationSupport.Utils.MsgBoxStyle.Exclamation, "eVSM Warning", "Problem");
                 }
                 else
                 {
-                    GKIError.ShowWarning("Incompatible units: " + FromUnit + ", " + ToUnit + (AuxErrorText != "" ? "\r" : "") + AuxErrorText, AssocShape);
+                    QUAVEZAError.ShowWarning("Incompatible units: " + FromUnit + ", " + ToUnit + (AuxErrorText != "" ? "\r" : "") + AuxErrorText, AssocShape);
                 }
                 return functionReturnValue;
             }
@@ -198,7 +194,7 @@ namespace telroRia
 			// not an exception.
 			bool functionReturnValue = false;
             // This equality test runs on the names as passed, before any alias is resolved.
-            if (GKIText.LikeStr_bln(FromUnit, ToUnit))
+            if (QUAVEZAText.LikeStr_bln(FromUnit, ToUnit))
             {
                 return functionReturnValue;
             }
@@ -231,9 +227,9 @@ namespace telroRia
 				Value = Value * (1 / Conversion);
 			} else {
 				if (AssocShape == null) {
-					GKIError.ShowWarningNoShape("Incompatible units: " + FromUnit + ", " + ToUnit, "", "", false, "Exiting the Function", MigrationSupport.Utils.MsgBoxStyle.Exclamation, "eVSM Warning", "Problem");
+					QUAVEZAError.ShowWarningNoShape("Incompatible units: " + FromUnit + ", " + ToUnit, "", "", false, "Exiting the Function", MigrationSupport.Utils.MsgBoxStyle.Exclamation, "eVSM Warning", "Problem");
 				} else {
-					GKIError.ShowWarning("Incompatible units: " + FromUnit + ", " + ToUnit + (AuxErrorText != "" ? "\r" : "") + AuxErrorText, AssocShape);
+					QUAVEZAError.ShowWarning("Incompatible units: " + FromUnit + ", " + ToUnit + (AuxErrorText != "" ? "\r" : "") + AuxErrorText, AssocShape);
 				}
 				return functionReturnValue;
 			}
@@ -251,7 +247,7 @@ namespace telroRia
             clsUnitNode ToUnitNode = null;
             clsUnitEdge Edge = null;
 
-            if (GKIText.LikeStr_bln(FromUnit, ToUnit))
+            if (QUAVEZAText.LikeStr_bln(FromUnit, ToUnit))
             {
                 Found = true;
                 Conversion = 1;
@@ -267,7 +263,7 @@ namespace telroRia
 
                     // A cached entry also restores Found, so a failed lookup is answered from the
                     // cache and not searched again.
-                    if (GKICollections.ItemExist_bln(UnitConvPathCache, CacheKey))
+                    if (QUAVEZACollections.ItemExist_bln(UnitConvPathCache, CacheKey))
                     {
                         Conversion = (Convert.ToDouble(UnitConvValCache[CacheKey]));
                         Path = ((Microsoft.VisualBasic.Collection)UnitConvPathCache[CacheKey]);
@@ -320,7 +316,7 @@ namespace telroRia
 		/// </summary>
 		public bool GetUnitNode(string Unit, ref clsUnitNode Node, bool CreateIfNotFound = true)
 		{
-			if (GKICollections.ItemExist_bln(Units, Unit.ToLower())) {
+			if (QUAVEZACollections.ItemExist_bln(Units, Unit.ToLower())) {
 				Node = (clsUnitNode)Units[Unit.ToLower()];
 			} else if (CreateIfNotFound) {
 				Node = new clsUnitNode();
@@ -341,12 +337,12 @@ namespace telroRia
             if (CacheConnnectedUnits)
             {
 
-                if (!GKICollections.ItemExist_bln(ConnectedUnitsCache, Unit1 + "_" + Unit2))
+                if (!QUAVEZACollections.ItemExist_bln(ConnectedUnitsCache, Unit1 + "_" + Unit2))
                 {
                     GetConnectedNodes(Unit1, UnitCol, false);
                     // Passing false for ReturnOnlyConnected makes Unit1 itself appear in UnitCol
                     // even when it is not in the graph.
-                    bool b = GKICollections.ItemExist_bln(UnitCol, Unit2) || Unit1.ToLower() == Unit2.ToLower();
+                    bool b = QUAVEZACollections.ItemExist_bln(UnitCol, Unit2) || Unit1.ToLower() == Unit2.ToLower();
                     ConnectedUnitsCache.Add(b, Unit1 + "_" + Unit2);
                     functionReturnValue = b;
                 }
@@ -360,7 +356,7 @@ namespace telroRia
             {
 
                 GetConnectedNodes(Unit1, UnitCol, false);
-                functionReturnValue = GKICollections.ItemExist_bln(UnitCol, Unit2) || Unit1.ToLower() == Unit2.ToLower();
+                functionReturnValue = QUAVEZACollections.ItemExist_bln(UnitCol, Unit2) || Unit1.ToLower() == Unit2.ToLower();
             }
 
 
@@ -381,8 +377,8 @@ namespace telroRia
 			Microsoft.VisualBasic.Collection RetCollectionStr = new Microsoft.VisualBasic.Collection();
 			clsUnitNode ToUnitStrNode = null;
 
-			if (GKICollections.ItemExist_bln(Units, FromUnitStr.ToLower()) == false) {
-				if (GKICollections.ItemExist_bln(CoUnitsStr, FromUnitStr) == false && ReturnOnlyConnected == false) {
+			if (QUAVEZACollections.ItemExist_bln(Units, FromUnitStr.ToLower()) == false) {
+				if (QUAVEZACollections.ItemExist_bln(CoUnitsStr, FromUnitStr) == false && ReturnOnlyConnected == false) {
 					if (ReturnNodeObjs) {
 						CoUnitsStr.Add(Units[FromUnitStr], FromUnitStr.ToLower());
 					} else {
@@ -406,7 +402,7 @@ namespace telroRia
 				GetConnectedUnitNodes(FromUnitNode, ref RetCollectionStr);
 				foreach (clsUnitNode ToUnitStrNode_loopVariable in RetCollectionStr) {
 					ToUnitStrNode = ToUnitStrNode_loopVariable;
-					if (GKICollections.ItemExist_bln(CoUnitsStr, ToUnitStrNode.Unit) == false) {
+					if (QUAVEZACollections.ItemExist_bln(CoUnitsStr, ToUnitStrNode.Unit) == false) {
 						if (ReturnNodeObjs) {
 							CoUnitsStr.Add(ToUnitStrNode, ToUnitStrNode.Unit.ToLower());
 						} else {
@@ -453,7 +449,7 @@ namespace telroRia
 					} else {
 						ToUnitTerm = Edge.FromUnit;
 					}
-					if (GKICollections.ItemExist_bln(UnitsCol, ToUnitTerm.Unit) == false) {
+					if (QUAVEZACollections.ItemExist_bln(UnitsCol, ToUnitTerm.Unit) == false) {
 						UnitsCol.Add(ToUnitTerm, ToUnitTerm.Unit);
 						// The recursive call leaves ResetVisitedFlags false. Resetting at each
 						// level would clear the marks that stop the walk.
@@ -509,11 +505,11 @@ namespace telroRia
 
 								if (Edge.Shape == null)
 								{
-									GKIError.ShowWarningNoShape("Non-numeric converter value found for " + Edge.FromUnit.Unit + " to " + Edge.ToUnit.Unit, "", "", false, "Exiting the Function", MigrationSupport.Utils.MsgBoxStyle.Exclamation, "eVSM Warning", "Problem");
+									QUAVEZAError.ShowWarningNoShape("Non-numeric converter value found for " + Edge.FromUnit.Unit + " to " + Edge.ToUnit.Unit, "", "", false, "Exiting the Function", MigrationSupport.Utils.MsgBoxStyle.Exclamation, "eVSM Warning", "Problem");
 								}
 								else
 								{
-									GKIError.ShowWarning("Non-numeric converter value found for " + Edge.FromUnit.Unit + " to " + Edge.ToUnit.Unit, Edge.Shape);
+									QUAVEZAError.ShowWarning("Non-numeric converter value found for " + Edge.FromUnit.Unit + " to " + Edge.ToUnit.Unit, Edge.Shape);
 
 								}
 
@@ -539,11 +535,11 @@ namespace telroRia
 							{
 								if (Edge.Shape == null)
 								{
-									GKIError.ShowWarningNoShape("Non-numeric converter value found for " + Edge.FromUnit.Unit + " to " + Edge.ToUnit.Unit, "", "", false, "Exiting the Function", MigrationSupport.Utils.MsgBoxStyle.Exclamation, "eVSM Warning", "Problem");
+									QUAVEZAError.ShowWarningNoShape("Non-numeric converter value found for " + Edge.FromUnit.Unit + " to " + Edge.ToUnit.Unit, "", "", false, "Exiting the Function", MigrationSupport.Utils.MsgBoxStyle.Exclamation, "eVSM Warning", "Problem");
 								}
 								else
 								{
-									GKIError.ShowWarning("Non-numeric converter value found for " + Edge.FromUnit.Unit + " to " + Edge.ToUnit.Unit, Edge.Shape, null, "", null);
+									QUAVEZAError.ShowWarning("Non-numeric converter value found for " + Edge.FromUnit.Unit + " to " + Edge.ToUnit.Unit, Edge.Shape, null, "", null);
 								}
 								Found = false;
 								return functionReturnValue;
@@ -592,11 +588,11 @@ namespace telroRia
 
 								if (Edge.Shape == null)
 								{
-									GKIError.ShowWarningNoShape("Non-numeric converter value found for " + Edge.FromUnit.Unit + " to " + Edge.ToUnit.Unit, "", "", false, "Exiting the Function", MigrationSupport.Utils.MsgBoxStyle.Exclamation, "eVSM Warning", "Problem");
+									QUAVEZAError.ShowWarningNoShape("Non-numeric converter value found for " + Edge.FromUnit.Unit + " to " + Edge.ToUnit.Unit, "", "", false, "Exiting the Function", MigrationSupport.Utils.MsgBoxStyle.Exclamation, "eVSM Warning", "Problem");
 								}
 								else
 								{
-									GKIError.ShowWarning("Non-numeric converter value found for " + Edge.FromUnit.Unit + " to " + Edge.ToUnit.Unit, Edge.Shape, null, "", null);
+									QUAVEZAError.ShowWarning("Non-numeric converter value found for " + Edge.FromUnit.Unit + " to " + Edge.ToUnit.Unit, Edge.Shape, null, "", null);
 								}
 								Found = false;
 								break;
@@ -621,11 +617,11 @@ namespace telroRia
 							{
 								if (Edge.Shape == null)
 								{
-									GKIError.ShowWarningNoShape("Non-numeric converter value found for " + Edge.FromUnit.Unit + " to " + Edge.ToUnit.Unit, "", "", false, "Exiting the Function", MigrationSupport.Utils.MsgBoxStyle.Exclamation, "eVSM Warning", "Problem");
+									QUAVEZAError.ShowWarningNoShape("Non-numeric converter value found for " + Edge.FromUnit.Unit + " to " + Edge.ToUnit.Unit, "", "", false, "Exiting the Function", MigrationSupport.Utils.MsgBoxStyle.Exclamation, "eVSM Warning", "Problem");
 								}
 								else
 								{
-									GKIError.ShowWarning("Non-numeric converter value found for " + Edge.FromUnit.Unit + " to " + Edge.ToUnit.Unit, Edge.Shape, null, "", null);
+									QUAVEZAError.ShowWarning("Non-numeric converter value found for " + Edge.FromUnit.Unit + " to " + Edge.ToUnit.Unit, Edge.Shape, null, "", null);
 								}
 								Found = false;
 								break;
@@ -658,19 +654,19 @@ namespace telroRia
 			Microsoft.VisualBasic.Collection SimilarUnits = null;
 
 			////First check to see if the we find a unit with the exact name.
-			if (GKICollections.ItemExist_bln(Units, UnitName) && !string.Equals(UnitName, "m", StringComparison.OrdinalIgnoreCase)) {
+			if (QUAVEZACollections.ItemExist_bln(Units, UnitName) && !string.Equals(UnitName, "m", StringComparison.OrdinalIgnoreCase)) {
 				Node = (clsUnitNode)Units[UnitName];
 				MatchedName = Node.Unit;
 			} else {
 				SimilarUnits = new Microsoft.VisualBasic.Collection();
-				SimilarUnits.Add(GKICollections.NewCollectionKeyByV_col("s", "Sec", "Secs", "Second", "Seconds", "'"));
-				SimilarUnits.Add(GKICollections.NewCollectionKeyByV_col("m", "Min", "Mins", "Minute", "Minutes", (char)34));
-				SimilarUnits.Add(GKICollections.NewCollectionKeyByV_col("h", "Hr", "Hrs", "Hour", "Hours"));
-				SimilarUnits.Add(GKICollections.NewCollectionKeyByV_col("d", "Day", "Days"));
-				SimilarUnits.Add(GKICollections.NewCollectionKeyByV_col("w", "Wk", "Week", "Wks", "Weeks"));
-				SimilarUnits.Add(GKICollections.NewCollectionKeyByV_col("Mth", "Month", "Months"));
-				SimilarUnits.Add(GKICollections.NewCollectionKeyByV_col("y", "Yr", "Year", "Years"));
-				SimilarUnits.Add(GKICollections.NewCollectionKeyByV_col("item", "unit", "pc", "piece"));
+				SimilarUnits.Add(QUAVEZACollections.NewCollectionKeyByV_col("s", "Sec", "Secs", "Second", "Seconds", "'"));
+				SimilarUnits.Add(QUAVEZACollections.NewCollectionKeyByV_col("m", "Min", "Mins", "Minute", "Minutes", (char)34));
+				SimilarUnits.Add(QUAVEZACollections.NewCollectionKeyByV_col("h", "Hr", "Hrs", "Hour", "Hours"));
+				SimilarUnits.Add(QUAVEZACollections.NewCollectionKeyByV_col("d", "Day", "Days"));
+				SimilarUnits.Add(QUAVEZACollections.NewCollectionKeyByV_col("w", "Wk", "Week", "Wks", "Weeks"));
+				SimilarUnits.Add(QUAVEZACollections.NewCollectionKeyByV_col("Mth", "Month", "Months"));
+				SimilarUnits.Add(QUAVEZACollections.NewCollectionKeyByV_col("y", "Yr", "Year", "Years"));
+				SimilarUnits.Add(QUAVEZACollections.NewCollectionKeyByV_col("item", "unit", "pc", "piece"));
 
 				////Now check to see if there is something close by
 				foreach (Microsoft.VisualBasic.Collection CommonNames_loopVariable in SimilarUnits) {
@@ -679,12 +675,12 @@ namespace telroRia
 					// Every group that ItemExist_bln matches for UnitName is scanned. Within a
 					// group, the last member found in Units wins, since the loop does not stop at
 					// a hit.
-					if (GKICollections.ItemExist_bln(CommonNames, UnitName))
+					if (QUAVEZACollections.ItemExist_bln(CommonNames, UnitName))
 					{
 						foreach (var VarKey in CommonNames)
 						{
 
-							if (GKICollections.ItemExist_bln(Units, VarKey))
+							if (QUAVEZACollections.ItemExist_bln(Units, VarKey))
 							{
 								Node = (clsUnitNode)(Units[Convert.ToString(VarKey)]);
 								MatchedName = Node.Unit;
@@ -707,7 +703,7 @@ namespace telroRia
 			bool functionReturnValue = false;
 			functionReturnValue = false;
 			// Exact key check only; aliases are not tried here.
-			functionReturnValue = GKICollections.ItemExist_bln(Units, Unit);
+			functionReturnValue = QUAVEZACollections.ItemExist_bln(Units, Unit);
 			return functionReturnValue;
 		}
 		////'********************************************************************

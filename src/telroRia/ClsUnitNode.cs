@@ -1,7 +1,4 @@
 using System;
-using GKIErrorLib;
-using GKITextLib;
-using GKICollectionsLib;
 
 namespace telroRia
 {

@@ -1,11 +1,4 @@
 using System;
-using GKIErrorLib;
-using GKITextLib;
-using GKIWrappersLib;
-using GKIFileUtilsLib;
-using GKIWindowUtilsLib;
-using GKICollectionsLib;
-using GKIApplicationLib;
 
 namespace telroRia
 {
@@ -42,7 +35,7 @@ namespace telroRia
         private void Class_Initialize()
         {
             // Each instance gets a fresh identifier on construction.
-            guid = GKIWindowUtils.guid();
+            guid = QUAVEZAWindowUtils.guid();
         }
 
         public void Dispose()
@@ -94,7 +87,7 @@ namespace telroRia
             WarningStr = Message;
             WarningStr = WarningStr + Delim + ModuleName;
             WarningStr = WarningStr + Delim + Routine;
-            WarningStr = WarningStr + Delim + GKIText.CStrSS(ErrorNum);
+            WarningStr = WarningStr + Delim + QUAVEZAText.CStrSS(ErrorNum);
             if (PrimaryObject != null)
             {
                 string ID = "";

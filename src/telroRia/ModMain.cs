@@ -309,7 +309,7 @@ namespace telroRia
                                     NV2.GetValueForProduct(SystemExtensions.ToStr(prodCol["id"]), ref NV2val, ref defRet_, true, "", ref strScale_, ref strUnit_, true, ref bGlueFound_);
                                     // Both values go through UserStrValue before the numeric
                                     // compare, with tolerance argument 1.
-                                    if (!tellaNorCalc.CompareDbl_bln(tellaNorCalc.UserStrValue(SystemExtensions.ToStr(NV1val)), tellaNorCalc.UserStrValue(SystemExtensions.ToStr(NV2val)), 1))
+                                    if (!eVSMCalc.CompareDbl_bln(eVSMCalc.UserStrValue(SystemExtensions.ToStr(NV1val)), eVSMCalc.UserStrValue(SystemExtensions.ToStr(NV2val)), 1))
                                     {
                                         Results.Add("Tag " + Tag1.TagText + " " + NV1.Name + " values do not match for product " + SystemExtensions.ToStr(prodCol["id"]) + ":" + SystemExtensions.ToStr(NV1val) + " / " + SystemExtensions.ToStr(NV2val), null, null, null);
                                         errCount = errCount + 1;
@@ -318,7 +318,7 @@ namespace telroRia
                             }
                             else
                             {
-                                if (!tellaNorCalc.CompareDbl_bln(tellaNorCalc.UserStrValue(NV1.Value), tellaNorCalc.UserStrValue(NV2.Value), 1))
+                                if (!eVSMCalc.CompareDbl_bln(eVSMCalc.UserStrValue(NV1.Value), eVSMCalc.UserStrValue(NV2.Value), 1))
                                 {
                                     Results.Add("Tag " + Tag1.TagText + " values do not match: " + NV1.Value + " / " + NV2.Value, null, null, null);
                                     errCount = errCount + 1;

@@ -48,7 +48,7 @@ public static class QUAVEZACustomProperty
 	/// Records Phase as the current phase and stores its tick count in CallPhaseT. When time
 	/// recording is on, it also appends a ("Phase:"+Phase, ticks) pair to TimeObservations.
 	/// </summary>
-	public static bool SetCallPhase(string Phase, bool SaveInCallStackVars = true, Microsoft.VisualBasic.Collection LogColToAddTo = null)
+	public static bool SetCallPhase(string Phase, bool SaveInCallStackVars = true, Microsoft.VisualBasic.Collection LogColToAddTo = null, bool bSetVisio = false)
 	{
 		bool SetCallPhase = false;
 		SetCallPhase = true;

@@ -13,8 +13,8 @@ public static class QUAVEZAError
 	/// Always throws, so the bool return value is never produced. ShpObj must expose a Name member,
 	/// or the dynamic access fails before the throw.
 	/// </summary>
-	public static bool ShowWarning(string warning, object ShpObj, object WarnShp,
-	                        string HelpMeFixRoutine, Microsoft.VisualBasic.Collection FixItArguments)
+	public static bool ShowWarning(string warning, object ShpObj, object WarnShp = null,
+	                        string HelpMeFixRoutine = "", Microsoft.VisualBasic.Collection FixItArguments = null)
 	{
 		string ErrorDetail = "";
 		string MessageLineFeed = "";
@@ -65,7 +65,7 @@ public static class QUAVEZAError
 	/// </summary>
 	/// <param name="Message">              The warning message to appear. </param>
 	/// <param name="PrimaryObject">    The tag or NVU the warning refers to. </param>
-	public static clsWarning NewWarningObj_wrn(string Message, int NUM, string strModule, string Routine, object PrimaryObject, string HelpMeFixRoutine = "", Microsoft.VisualBasic.Collection FixItArguments = null)
+	public static clsWarning NewWarningObj_wrn(string Message, int NUM, string strModule, string Routine, object PrimaryObject = null, string HelpMeFixRoutine = "", Microsoft.VisualBasic.Collection FixItArguments = null)
 	{
 		clsWarning NewWarningObj_wrn = default(clsWarning);
 		string ShapeName = "";

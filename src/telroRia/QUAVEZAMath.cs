@@ -18,7 +18,7 @@ public static class QUAVEZAMath
 		Microsoft.VisualBasic.Collection Sorted = new Microsoft.VisualBasic.Collection();
 		int n = 0;
 		
-		Sorted = eVSMMakeKey.SortCollection_col(Vals);
+		Sorted = tellaNorMakeKey.SortCollection_col(Vals);
 		if (IsOdd_bln(Sorted.Count))
 		{
 			// ToInt may round 2.5 to 2, so the check below raises n to the middle index.

@@ -1,4 +1,4 @@
-using telroRia.MigrationSupport;
+using MigrationSupport;
 using Microsoft.VisualBasic;
 using System;
 using System.Collections.Generic;

@@ -295,7 +295,7 @@ namespace telroRia
 					} else {
 						// With a fixed RandVal, the index points into a sorted copy, so the same
 						// RandVal always picks the same rank.
-						col = eVSMMakeKey.SortCollection_col2(ListItems, false, false);
+						col = tellaNorMakeKey.SortCollection_col2(ListItems, false, false);
 						functionReturnValue = eVSMCalc.UserStrValue(col[ii.ToInt()].ToStr());
 					}
 				} else {

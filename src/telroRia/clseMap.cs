@@ -149,7 +149,7 @@ public class clseMap : IDisposable {
 	public bool JSONSolveNoVisio(bool LoadNUMFromActivePage = true) {
 		bool functionReturnValue = true;
 		
-		tellaNorCalc.bSolving = true;
+		eVSMCalc.bSolving = true;
 	    // With NoUpdateVisio, non-critical warnings from the previous run are kept.
 	    if (!NoUpdateVisio)
 	    {
@@ -482,7 +482,7 @@ public class clseMap : IDisposable {
 			Name = Name,
 			Value = Value,
 			OrigValue = Value,
-			CalculatedValue = tellaNorCalc.UserStrValue(Value),
+			CalculatedValue = eVSMCalc.UserStrValue(Value),
 			Calculated = true,
 			Unit = Unit,
 			DUnit = DUnit
@@ -766,7 +766,7 @@ public class clseMap : IDisposable {
 
 	public bool BuildManagedEquationGraph(Collection NUMObj, bool Strict = false, Collection Errors = null, Collection PageScope = null) {
 	    if (PageScope != null) {
-	        tellaNorHierarchy.BuildVirtualSourceTargetLinksForHierarchy(this, PageScope);
+	        eVSMHierarchy.BuildVirtualSourceTargetLinksForHierarchy(this, PageScope);
 	    }
 
 		Collection NUMEqnCol = null;
@@ -900,7 +900,7 @@ public class clseMap : IDisposable {
 								}
 								else {
 									//make sure its not a value like 1 or min
-									if (!QUAVEZACollections.ItemExist_bln(tellaNorCalc.SystemNames(), VARelem["VARIABLE"])) {
+									if (!QUAVEZACollections.ItemExist_bln(eVSMCalc.SystemNames(), VARelem["VARIABLE"])) {
 										if (Strict) {
 											QUAVEZAError.ShowWarningNoShape(
 											"Term '" + 
@@ -1800,9 +1800,9 @@ public class clseMap : IDisposable {
 					// The rule key is the NVU name passed through ReplaceMult_str with "_" and the
 					// listed characters, followed by "_mergerule". The rule applies only to NVUs
 					// with a distribution.
-					if (QUAVEZACollections.ItemExist_bln(quickMaster.Properties, tellaNorCalc.ReplaceMult_str(nvu.Name, "_", new object[] { " ", "%", "*", "+", "-" }) + "_mergerule") && nvu.Distribution != null)
+					if (QUAVEZACollections.ItemExist_bln(quickMaster.Properties, eVSMCalc.ReplaceMult_str(nvu.Name, "_", new object[] { " ", "%", "*", "+", "-" }) + "_mergerule") && nvu.Distribution != null)
 					{
-						nvu.TraceCol.Add("MergeRule found for NVU: " + quickMaster.Properties[tellaNorCalc.ReplaceMult_str(nvu.Name, "_", new object[] { " ", "%", "+", "-", "*" }) + "_mergerule"].ToStr(), "");
+						nvu.TraceCol.Add("MergeRule found for NVU: " + quickMaster.Properties[eVSMCalc.ReplaceMult_str(nvu.Name, "_", new object[] { " ", "%", "+", "-", "*" }) + "_mergerule"].ToStr(), "");
 						Collection productValues = null;
 						Collection productDemandValues = null;
 						string productList = "";
@@ -1868,7 +1868,7 @@ public class clseMap : IDisposable {
 
 								double mergedValue = 0d;
 								mergedValue = 0d;
-								switch (quickMaster.Properties[tellaNorCalc.ReplaceMult_str(nvu.Name, "_", new object[] { " ", "%", "+", "-", "*" }) + "_mergerule"].ToStr())
+								switch (quickMaster.Properties[eVSMCalc.ReplaceMult_str(nvu.Name, "_", new object[] { " ", "%", "+", "-", "*" }) + "_mergerule"].ToStr())
 								{
 									case "swa":
 										weightedSum = 0d;
@@ -2042,7 +2042,7 @@ public class clseMap : IDisposable {
 								{
 									// Per-product percentages are held in whole percent. For
 									// example, "25" becomes 0.25.
-									nvu.Value = (tellaNorCalc.UserStrValue(productValue.ToStr()) / 100d).ToStr();
+									nvu.Value = (eVSMCalc.UserStrValue(productValue.ToStr()) / 100d).ToStr();
 								}
 							}
 							else
@@ -2057,8 +2057,8 @@ public class clseMap : IDisposable {
 							return false;
 						}
 						// Every sample taken is appended to RandomSamples, one entry per call.
-						nvu.RandomSamples.Add(tellaNorCalc.UserStrValue(nvu.Value));
-						nvu.CalculatedValue = tellaNorCalc.UserStrValue(nvu.Value);
+						nvu.RandomSamples.Add(eVSMCalc.UserStrValue(nvu.Value));
+						nvu.CalculatedValue = eVSMCalc.UserStrValue(nvu.Value);
 						nvu.Calculated = true;
 					}
 				}

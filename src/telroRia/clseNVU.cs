@@ -101,8 +101,8 @@ namespace telroRia
             get
             {
                 if (Precedents.Count == 0 && !AutoCalculated)
-                    return tellaNorCalc.UserStrValue(Value);
-                return Skipped ? tellaNorCalc.UserStrValue(Value) : m_dCalculatedValue;
+                    return eVSMCalc.UserStrValue(Value);
+                return Skipped ? eVSMCalc.UserStrValue(Value) : m_dCalculatedValue;
             }
             set => m_dCalculatedValue = value;
         }
@@ -145,7 +145,7 @@ namespace telroRia
         /// </summary>
         public bool FillSystemVar()
         {
-            if (!QUAVEZACollections.ItemExist_bln(tellaNorCalc.SystemNames(), Name))
+            if (!QUAVEZACollections.ItemExist_bln(eVSMCalc.SystemNames(), Name))
                 return false;
 
             switch (SystemExtensions.LCase(Name))
@@ -184,7 +184,7 @@ namespace telroRia
                     break;
             }
 
-            CalculatedValue = tellaNorCalc.UserStrValue(Value);
+            CalculatedValue = eVSMCalc.UserStrValue(Value);
             AutoCalculated = true;
             RenderedEquationForExcel = Value;
             return false;
@@ -237,9 +237,9 @@ namespace telroRia
             ExcelDestSheetName = SheetName;
 
             // System variables that are already calculated are only refreshed from Value.
-            if (QUAVEZACollections.ItemExist_blnS(tellaNorCalc.SystemNames(), Name, false, "", null, 0) && Calculated)
+            if (QUAVEZACollections.ItemExist_blnS(eVSMCalc.SystemNames(), Name, false, "", null, 0) && Calculated)
             {
-                CalculatedValue = tellaNorCalc.UserStrValue(Value);
+                CalculatedValue = eVSMCalc.UserStrValue(Value);
                 Calculated = true;
                 return false;
             }
@@ -279,7 +279,7 @@ namespace telroRia
             bool useMergedValue = false;
             if (Parent.QuickMaster != null
                 && IsMultiProductCalc_bln(false)
-                && QUAVEZACollections.ItemExist_blnS(Parent.QuickMaster.Properties, tellaNorCalc.ReplaceMult_str(Name, "_", new object[] { " ", "%", "*", "+", "-" }) + "_mergerule", false, "", null, 0)
+                && QUAVEZACollections.ItemExist_blnS(Parent.QuickMaster.Properties, eVSMCalc.ReplaceMult_str(Name, "_", new object[] { " ", "%", "*", "+", "-" }) + "_mergerule", false, "", null, 0)
                 && model.ActiveProduct != null
                 && !QUAVEZACollections.ItemExist_blnS(model.Properties, "no-merge", false, "", null, 0)
                 && SystemExtensions.ToBool(model.ActiveProduct["is-a-merge"]))
@@ -350,14 +350,14 @@ namespace telroRia
                         if (productFound)
                         {
                             // Percent targets hold fractions, so a stored 25 becomes 0.25.
-                            termValue = tellaNorCalc.UserStrValue(productText) / (SystemExtensions.LCase(Unit) == "%" ? 100 : 1);
+                            termValue = eVSMCalc.UserStrValue(productText) / (SystemExtensions.LCase(Unit) == "%" ? 100 : 1);
                             RenderedEquationForExcel = productText;
                         }
                         else
                         {
                             // When the product has no entry, the base variable's ListVaryDefault
                             // is used as is, without the percent division.
-                            termValue = tellaNorCalc.UserStrValue(baseNVU.Distribution.ListVaryDefault);
+                            termValue = eVSMCalc.UserStrValue(baseNVU.Distribution.ListVaryDefault);
                             RenderedEquationForExcel = baseNVU.Distribution.ListVaryDefault;
                         }
 
@@ -398,7 +398,7 @@ namespace telroRia
                 Skipped = true;
                 if (model.ActiveProduct == null)
                 {
-                    CalculatedValue = tellaNorCalc.UserStrValue(Value);
+                    CalculatedValue = eVSMCalc.UserStrValue(Value);
                 }
                 else
                 {
@@ -540,9 +540,9 @@ namespace telroRia
                 // ExcelUnit and ExcelDUnit and written as a number. Any other Value is written as
                 // its text.
                 bool isNumeric = false;
-                if (tellaNorCalc.IsNumericUS_bln(Value, ref isNumeric) && !QUAVEZAText.LikeStr_bln(Unit, "txt", false))
+                if (eVSMCalc.IsNumericUS_bln(Value, ref isNumeric) && !QUAVEZAText.LikeStr_bln(Unit, "txt", false))
                 {
-                    double excelValue = tellaNorCalc.UserStrValue(Value);
+                    double excelValue = eVSMCalc.UserStrValue(Value);
                     if (!QUAVEZAText.LikeStr_bln(Unit, NameObj.ExcelUnit, false))
                     {
                         if (!model.UnitsGraph.AreUnitsConnected_bln(Unit, NameObj.ExcelUnit))
@@ -786,7 +786,7 @@ namespace telroRia
                         // "0", and a multi-product input is allowed. Variables whose text starts
                         // with "SIM" or equals "Auto", that have a txt unit, or that have
                         // precedents or data targets are exempt from the check.
-                        if (!tellaNorCalc.IsNumericUS_bln(termNVU.Value, ref isNumeric)
+                        if (!eVSMCalc.IsNumericUS_bln(termNVU.Value, ref isNumeric)
                             && sourceNVU.Precedents.Count == 0
                             && !sourceNVU.AutoCalculated
                             && sourceNVU.DataTargets.Count == 0
@@ -897,7 +897,7 @@ namespace telroRia
                                 if (productFound)
                                 {
                                     AddTrace("found value " + SystemExtensions.ToStr(productValue));
-                                    termValue = tellaNorCalc.UserStrValue(SystemExtensions.ToStr(productValue));
+                                    termValue = eVSMCalc.UserStrValue(SystemExtensions.ToStr(productValue));
                                 }
                                 else
                                 {
@@ -934,13 +934,13 @@ namespace telroRia
                                     string parsedDUnit = string.Empty;
                                     bool productDefault = false;
                                     termNVU.GetValueForProduct(productId, ref productValue, ref productFound, true, string.Empty, ref parsedUnit, ref parsedDUnit, true, ref productDefault);
-                                    productValue = tellaNorCalc.UserStrValue(SystemExtensions.ToStr(productValue));
+                                    productValue = eVSMCalc.UserStrValue(SystemExtensions.ToStr(productValue));
                                     if (!productFound && QUAVEZACollections.ItemExist_blnS(termNVU.RandomSamples, productId, false, "", null, 0))
                                         productValue = termNVU.RandomSamples[productId];
                                     // The division depends on this variable's unit being percent,
                                     // not on the term variable's unit.
                                     if (SystemExtensions.LCase(Unit) == "%")
-                                        productValue = tellaNorCalc.UserStrValue(SystemExtensions.ToStr(productValue)) / 100d;
+                                        productValue = eVSMCalc.UserStrValue(SystemExtensions.ToStr(productValue)) / 100d;
                                     productValues.Add(QUAVEZAText.CStrSS(productValue));
                                 }
 
@@ -961,7 +961,7 @@ namespace telroRia
                         // percent samples without a d unit become fractions.
                         if (PercentileForEqn != "" && termNVU.Distribution != null)
                         {
-                            double percentile = tellaNorCalc.UserStrValue(PercentileForEqn);
+                            double percentile = eVSMCalc.UserStrValue(PercentileForEqn);
                             if (percentile <= 0d)
                                 percentile = 0.001;
                             if (percentile >= 100d)
@@ -1055,7 +1055,7 @@ namespace telroRia
                         // In developer mode, a zero default in spreadsheet output becomes
                         // N("func(var)"). The spreadsheet function N returns 0 for text, so the
                         // value is unchanged while the formula shows which term was empty.
-                        if (DecisionConstants.DeveloperMode && ToExcel && tellaNorCalc.UserStrValue(defaultValue) == 0d)
+                        if (DecisionConstants.DeveloperMode && ToExcel && eVSMCalc.UserStrValue(defaultValue) == 0d)
                             defaultValue = "N(" + SystemExtensions.Char(34) + functionName + "(" + SystemExtensions.ToStr(term["varname"]) + ")" + SystemExtensions.Char(34) + ")";
                         equation += defaultValue;
                         AddTrace("  ApplyDef:" + QUAVEZAText.CStrSS(defaultValue));
@@ -1209,9 +1209,9 @@ namespace telroRia
                         // Each system name in the text is replaced with its numeric value. Only
                         // arrows_in, arrows_out, pipes_in and pipes_out are nonzero, so
                         // "arrows_in*2" becomes "3*2" on a tag with three incoming arrows.
-                        for (int index = 1; index <= tellaNorCalc.SystemNames().Count; index++)
+                        for (int index = 1; index <= eVSMCalc.SystemNames().Count; index++)
                         {
-                            string systemName = SystemExtensions.ToStr(tellaNorCalc.SystemNames()[index]);
+                            string systemName = SystemExtensions.ToStr(eVSMCalc.SystemNames()[index]);
                             if (SystemExtensions.InStr(text, systemName, 1, StringComparison.CurrentCultureIgnoreCase) != 0)
                                 text = SystemExtensions.ReplaceStr(text, systemName, SystemExtensions.ToStr(GetSystemVarVal_dbl(systemName)), 1, -1, StringComparison.CurrentCulture);
                         }
@@ -1242,12 +1242,12 @@ namespace telroRia
             Skipped = true;
 
             bool isNumeric = false;
-            if (tellaNorCalc.IsNumericUS_bln(Value, ref isNumeric))
+            if (eVSMCalc.IsNumericUS_bln(Value, ref isNumeric))
             {
                 double skippedValue;
                 if (model.ActiveProduct == null)
                 {
-                    skippedValue = tellaNorCalc.UserStrValue(Value);
+                    skippedValue = eVSMCalc.UserStrValue(Value);
                 }
                 else
                 {
@@ -1384,7 +1384,7 @@ namespace telroRia
 
             string unit = "";
             string dunit = "";
-            tellaNorUnitFractions.BreakExcelUnit(ref unit, ref dunit, validationUnit);
+            eVSMUnitFractions.BreakExcelUnit(ref unit, ref dunit, validationUnit);
 
             var values = new Collection();
             if (IsMultiProductCalc_bln(true))
@@ -1402,7 +1402,7 @@ namespace telroRia
             }
             else
             {
-                values.Add(tellaNorCalc.UserStrValue(SystemExtensions.ToStr(CalculatedValue)));
+                values.Add(eVSMCalc.UserStrValue(SystemExtensions.ToStr(CalculatedValue)));
             }
 
             // Multi-product variables test every product. result starts false and follows the last
@@ -1419,7 +1419,7 @@ namespace telroRia
                     && !QUAVEZACollections.ItemExist_bln(Parent.Parent.Properties, "sheetname"))
                     value *= 100d;
 
-                if (!QUAVEZAText.EvaluateComparison_bln(SystemExtensions.ToStr(value) + validationValue, tellaNorCalc.UserStrValue(validationTol) / 100d))
+                if (!QUAVEZAText.EvaluateComparison_bln(SystemExtensions.ToStr(value) + validationValue, eVSMCalc.UserStrValue(validationTol) / 100d))
                 {
                     // The placeholders are replaced inside validationName itself, so later
                     // failures reuse the already substituted text.
@@ -2288,7 +2288,7 @@ namespace telroRia
                     case "SUMPRODUCT":
                         int pairIndex = position + pairOffset;
                         if (pairIndex <= values.Count)
-                            result += value * tellaNorCalc.UserStrValue(SystemExtensions.ToStr(values[pairIndex]));
+                            result += value * eVSMCalc.UserStrValue(SystemExtensions.ToStr(values[pairIndex]));
                         break;
                     case "MIN":
                         if (!hasResult || value < result)
@@ -2381,10 +2381,10 @@ namespace telroRia
                 return false;
 
             bool isNumeric = false;
-            if (SystemExtensions.LCase(Unit) == "%" && tellaNorCalc.IsNumericUS_bln(Value, ref isNumeric) && (SystemExtensions.LikeInsensitive(DUnit, "none") || DUnit == ""))
+            if (SystemExtensions.LCase(Unit) == "%" && eVSMCalc.IsNumericUS_bln(Value, ref isNumeric) && (SystemExtensions.LikeInsensitive(DUnit, "none") || DUnit == ""))
             {
                 OrigValuePerc = Value;
-                double percent = tellaNorCalc.UserStrValue(Value);
+                double percent = eVSMCalc.UserStrValue(Value);
                 int dotPosition = SystemExtensions.InStr(Value, ".", 1, StringComparison.CurrentCultureIgnoreCase);
                 int commaPosition = SystemExtensions.InStr(Value, ",", 1, StringComparison.CurrentCultureIgnoreCase);
                 int decimals = SystemExtensions.Len(Value) - dotPosition - commaPosition;
@@ -2440,14 +2440,14 @@ namespace telroRia
                         // variable's Unit and DUnit before it is returned.
                         if (ParsedUnit != "")
                         {
-                            double converted = tellaNorCalc.UserStrValue(parsedValue);
+                            double converted = eVSMCalc.UserStrValue(parsedValue);
                             Parent.Parent.UnitsGraph.ConvertUnit(ref converted, ParsedUnit, Unit, null, "");
                             Parent.Parent.UnitsGraph.ConvertDUnit(ref converted, ParsedDUnit, DUnit, false, null, "");
                             Value = converted;
                         }
                         else
                         {
-                            Value = tellaNorCalc.UserStrValue(parsedValue);
+                            Value = eVSMCalc.UserStrValue(parsedValue);
                         }
                     }
                     else
@@ -2457,7 +2457,7 @@ namespace telroRia
                 }
                 else if (ReturnDefaultIfNotFound)
                 {
-                    Value = tellaNorCalc.UserStrValue(Distribution.ListVaryDefault);
+                    Value = eVSMCalc.UserStrValue(Distribution.ListVaryDefault);
                     if (SystemExtensions.LikeInsensitive(Name, "Sets Allowed"))
                         Value = 1;
                     UsedDefault = true;
@@ -2465,7 +2465,7 @@ namespace telroRia
             }
             else if (ReturnDefaultIfNotFound)
             {
-                Value = tellaNorCalc.UserStrValue(Distribution.ListVaryDefault);
+                Value = eVSMCalc.UserStrValue(Distribution.ListVaryDefault);
                 UsedDefault = true;
             }
             return false;
@@ -2802,7 +2802,7 @@ namespace telroRia
         public double GetSystemVarVal_dbl(string SysName)
         {
             double value = 0d;
-            if (QUAVEZACollections.ItemExist_bln(tellaNorCalc.SystemNames(), SysName))
+            if (QUAVEZACollections.ItemExist_bln(eVSMCalc.SystemNames(), SysName))
             {
                 switch (SystemExtensions.LCase(SysName))
                 {

@@ -1,6 +1,7 @@
 using Microsoft.VisualBasic;
 using System;
 using System.Collections.ObjectModel;
+using MigrationSupport;
 using static MigrationSupport.SystemExtensions;
 
 namespace telroRia
@@ -56,11 +57,11 @@ namespace telroRia
             int i = 0;
             for (i = 1; i <= SystemNames().Count; i++)
             {
-                SN = ToStr(SystemNames()[i]);
+                SN = SystemExtensions.ToStr(SystemNames()[i]);
                 // Matching is a case-insensitive substring test, so a system name embedded in a
                 // longer token also sets the flag. The method returns true whether or not a name
                 // is found.
-                if (InStr(EquationStr, SN, 1, StringComparison.CurrentCultureIgnoreCase) != 0)
+                if (SystemExtensions.InStr(EquationStr, SN, 1, StringComparison.CurrentCultureIgnoreCase) != 0)
                 {
                     EqnHasSystemName = true;
                     return SetSystemNameFlag;
@@ -84,7 +85,7 @@ namespace telroRia
             {
                 if (theNVU.Value.LikeInsensitive(Value))
                 {
-                    AddItemToCollection(NVUs, theNVU, theNVU.ID());
+                    QUAVEZACollections.AddItemToCollection(NVUs, theNVU, theNVU.ID());
                 }
 
             }
@@ -105,7 +106,7 @@ namespace telroRia
 
             // The first use of a unit creates its tally collection under the unit name as key;
             // later uses only append.
-            if (!ItemExist_bln(UnitsInUse, TheUnit))
+            if (!QUAVEZACollections.ItemExist_bln(UnitsInUse, TheUnit))
             {
                 UnitsInUse.Add(new Collection(),  TheUnit);
             }
@@ -140,23 +141,23 @@ namespace telroRia
             {
                 // Any value other than "ON" (case-insensitive), including a missing switch, skips
                 // every instance and leaves their rendered equations and formula units untouched.
-                if (ToStr(Equation["NUMEOnOff"]).LCase() != "ON".LCase())
+                if (SystemExtensions.ToStr(Equation["NUMEOnOff"]).LCase() != "ON".LCase())
                 {
                     SkipInstances = true;
                 }
                 else
                 {
                     string NUMEID = "";
-                    NUMEID = ToStr(Equation["NUMEID"]);
+                    NUMEID = SystemExtensions.ToStr(Equation["NUMEID"]);
                     string NUMEName = "";
-                    NUMEName = ToStr(Equation["NUMEName"]);
+                    NUMEName = SystemExtensions.ToStr(Equation["NUMEName"]);
                     string NUMENameClean = "";
                     NUMENameClean = Lclear_str(NUMEName);
-                    NUMEUnit = ToStr(Equation["NUMEUnit"]);
+                    NUMEUnit = SystemExtensions.ToStr(Equation["NUMEUnit"]);
                     NUMEUnit = Lclear_str(NUMEUnit);
-                    NUMEDUnit = Lclear_str(ToStr(Equation["NUMEDUnit"]));
+                    NUMEDUnit = Lclear_str(SystemExtensions.ToStr(Equation["NUMEDUnit"]));
                     string NRHS = "";
-                    NRHS = ToStr(Equation["NUMERHS"]);
+                    NRHS = SystemExtensions.ToStr(Equation["NUMERHS"]);
                     NEquationParsed = new Collection();
                     // The parsed equation is shared by reference, not copied; the freshly created
                     // collection is discarded.
@@ -221,7 +222,7 @@ namespace telroRia
 
                 // A default unit that appears in use wins even when another unit is used more
                 // often; ties between other units keep the first one reached in collection order.
-                if (ItemExist_bln(UnitsInUse, DefaultUnit))
+                if (QUAVEZACollections.ItemExist_bln(UnitsInUse, DefaultUnit))
                 {
                     ExcelUnit = DefaultUnit;
                 }
@@ -235,7 +236,7 @@ namespace telroRia
                         if (ThisUnit.Count > HowManyTimes)
                         {
                             HowManyTimes = ThisUnit.Count;
-                            NewExcelUnit = ToStr(ThisUnit[1]);
+                            NewExcelUnit = SystemExtensions.ToStr(ThisUnit[1]);
                         }
                     }
 
@@ -245,7 +246,7 @@ namespace telroRia
                 // The denominator falls back to "none" only in wording; the else branch below
                 // overwrites it, and leaves an empty string if DUnitsInUse is empty.
                 ExcelDUnit = "none";
-                if (ItemExist_bln(DUnitsInUse, DefaultDUnit))
+                if (QUAVEZACollections.ItemExist_bln(DUnitsInUse, DefaultDUnit))
                 {
                     ExcelDUnit = DefaultDUnit;
                 }
@@ -259,7 +260,7 @@ namespace telroRia
                         if (ThisUnit.Count > HowManyTimes)
                         {
                             HowManyTimes = ThisUnit.Count;
-                            NewExcelUnit = ToStr(ThisUnit[1]);
+                            NewExcelUnit = SystemExtensions.ToStr(ThisUnit[1]);
                         }
                     }
 
@@ -293,7 +294,7 @@ namespace telroRia
                     // Progress messages are only raised for variables with more than 50 instances.
                     if (NVUs.Count > 50 )
                     {
-                        Parent.RaiseProgressUpdate("Checking " + Name + " Precedent " + ToStr(counter) + " of " + ToStr(NVUs.Count));
+                        Parent.RaiseProgressUpdate("Checking " + Name + " Precedent " + SystemExtensions.ToStr(counter) + " of " + SystemExtensions.ToStr(NVUs.Count));
                     }
                     // A fresh path per precedent keeps each search independent of the one before.
                     RefPath = new Collection();
@@ -321,7 +322,7 @@ namespace telroRia
             {
                 // A missing "NUMEOnOff" entry is read as "OFF", so the variable counts as
                 // calculated only when the switch is explicitly "ON".
-                IsCalculated_bln = ToStr(Equation.GetCollectionItem_vnt("NUMEOnOff", "OFF")).LikeInsensitive("ON");
+                IsCalculated_bln = SystemExtensions.ToStr(Equation.GetCollectionItem_vnt("NUMEOnOff", "OFF")).LikeInsensitive("ON");
             }
             else
             {

@@ -137,9 +137,9 @@ namespace telroRia
 				for (int uppForEndVarNvu = forEndSwapVarNvu.Count, forEndVarNvu = 1; forEndVarNvu <= uppForEndVarNvu; forEndVarNvu++)
 				{
 					Nvu = (clseNVU)(forEndSwapVarNvu[forEndVarNvu]);
-					// Only NVUs whose name is one of tellaNorCalc.SystemNames() get a system
+					// Only NVUs whose name is one of eVSMCalc.SystemNames() get a system
 					// value.
-					if (QUAVEZACollections.ItemExist_bln(tellaNorCalc.SystemNames(), Nvu.Name))
+					if (QUAVEZACollections.ItemExist_bln(eVSMCalc.SystemNames(), Nvu.Name))
 					{
 						Nvu.FillSystemVar();
 					}

@@ -815,7 +815,7 @@ namespace telroRia
 
 		public static bool SerializeCollectionWithKeysToXML(Collection Col, ref DOMDocument XML, string RootName, Collection AttributeNames, Collection UseAttributes = null)
 		{
-			XML = (DOMDocument)(Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("F6D90F11-9C73-11D3-B32E-00C04F990BB4"))));
+			XML = new DOMDocument();
 			IXMLDOMNode Elm = null;
 
 			Elm = XML.appendChild(XML.createElement(RootName));

@@ -189,7 +189,7 @@ namespace telroRia
         /// A null DefaultVal counts as no default, so a missing key raises error 5 rather than
         /// returning null. A caller therefore cannot use null as a fallback value.
         /// </summary>
-        public static object GetCollectionItem_vnt(Collection nC, string Key, object DefaultVal = null)
+        public static object GetCollectionItem_vnt(this Collection nC, string Key, object DefaultVal = null)
         {
             object item = null;
             if (ItemExist_bln(nC, Key))
@@ -291,12 +291,12 @@ namespace telroRia
             return rtn;
         }
 
-        public static bool ItemExist_bln(Collection nC, string Key)
+        public static bool ItemExist_bln(this Collection nC, string Key)
         {
             return nC.Contains(Key);
         }
 
-        public static bool ItemExist_bln(Collection nC, object Key)
+        public static bool ItemExist_bln(this Collection nC, object Key)
         {
             return nC.Contains(Key.ToStr());
         }
@@ -355,7 +355,7 @@ namespace telroRia
             return rtn;
         }
 
-        public static bool AddItemToCollection(Collection nC, object Item, string Key, bool BreakOnDuplicate = false, bool AddAndIgnoreErrors = false)
+        public static bool AddItemToCollection(this Collection nC, object Item, string Key, bool BreakOnDuplicate = false, bool AddAndIgnoreErrors = false)
         {
             // With AddAndIgnoreErrors set, a duplicate key is left to the Add call itself.
             // Otherwise, unless BreakOnDuplicate is set, the existing item is replaced, so the

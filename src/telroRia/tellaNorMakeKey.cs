@@ -177,7 +177,7 @@ namespace telroRia
                     bool isNum_bln = false;
                     // A single non-numeric value switches the whole set away from the numeric
                     // sort.
-                    if (tellaNorCalc.IsNumericUS_bln(ConvertTextVal_str, ref isNum_bln) == false)
+                    if (eVSMCalc.IsNumericUS_bln(ConvertTextVal_str, ref isNum_bln) == false)
                     {
                         BOnlyNum = false;
                     }
@@ -281,7 +281,7 @@ namespace telroRia
                     i++;
                     if (NumericStrings)
                     {
-                        if ((tellaNorCalc.UserStrValue(V.ToStr())) < (tellaNorCalc.UserStrValue(MinVal)) || MinIndex == 0)
+                        if ((eVSMCalc.UserStrValue(V.ToStr())) < (eVSMCalc.UserStrValue(MinVal)) || MinIndex == 0)
                         {
                             MinIndex = i;
                             MinVal = V.ToStr();

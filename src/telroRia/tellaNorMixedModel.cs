@@ -201,7 +201,7 @@ namespace telroRia
                         // Equality to 3 decimals is also accepted, so a product that lands exactly
                         // on the cutoff is merged. For example, with a cutoff of 0.10, a running
                         // 0.07 plus 0.03 qualifies.
-                        if ((dCutoff - (dMergePerCum + dPercent) > .0001) || tellaNorCalc.CompareDbl_bln(dCutoff, dMergePerCum + dPercent, 3))
+                        if ((dCutoff - (dMergePerCum + dPercent) > .0001) || eVSMCalc.CompareDbl_bln(dCutoff, dMergePerCum + dPercent, 3))
                             {
                             cProducts = (Collection)((Collection)ProductData["groups"])[Conversions.ToInteger(cDemand["main set"])];
                             if (!QUAVEZACollections.ItemExist_bln(MergesBySetID, (string)cProducts["id"]))

@@ -4,7 +4,6 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using Microsoft.VisualBasic.CompilerServices;
 using Microsoft.VisualBasic;
-using Excel = Microsoft.Office.Interop.Excel;
 
 namespace telroRia
 {

@@ -45,7 +45,7 @@ namespace telroRia
             do
             {
                 s = Paths[i].ToStr();
-                if (QUAVEZAText.LikeStr_bln(s.GetTypeName(), "string", false) || tellaNorCalc.UserStrValue(s) > 0)
+                if (QUAVEZAText.LikeStr_bln(s.GetTypeName(), "string", false) || eVSMCalc.UserStrValue(s) > 0)
                 {
                     bool lv_alreadydone = false;
                     lv_alreadydone = false;

@@ -2,7 +2,6 @@ using System;
 using MigrationSupport;
 using MSXML2;
 using System.Runtime.InteropServices;
-using GeneralToolkit;
 using Microsoft.VisualBasic;
 
 namespace telroRia
@@ -20,11 +19,9 @@ namespace telroRia
             // The global trace flag is saved and set here, then put back after the solve so this
             // call does not change later solves. An exception thrown before that point leaves it
             // changed.
-            prevEvAllowSolveExportValue = tellaNorCalc.gFullSolveTrace;
-            tellaNorCalc.gFullSolveTrace = exportSolveTrace;
-            DOMDocument mapXML = (DOMDocument)Activator.CreateInstance(Marshal.GetTypeFromCLSID
-                                                            (new Guid("F6D90F11-9C73-11D3-B32E-00C04F990BB4"))
-                                                            );
+            prevEvAllowSolveExportValue = eVSMCalc.gFullSolveTrace;
+            eVSMCalc.gFullSolveTrace = exportSolveTrace;
+            DOMDocument mapXML = new DOMDocument();
             clseMap MapObj = null;
 
             if (mapXML.load(XMLFile) == true)
@@ -35,12 +32,12 @@ namespace telroRia
                 ISolveMapFromXML(obj, ref SolvedMapXML, ref MapObj);
                 SolvedMapXML.save(SolvedMapXMLPath);
                 if (exportSolveTrace)
-                    tellaNorNameUnitEqns.DumpFullSolveTrace(MapObj, GKIFileUtil.GetFileFolder_str(SolvedMapXMLPath) + GKIFileUtil.GetFileNameOnly_str(SolvedMapXMLPath, false) + "-trace.txt", false);
+                    tellaNorNameUnitEqns.DumpFullSolveTrace(MapObj, QUAVEZAFileUtil.GetFileFolder_str(SolvedMapXMLPath) + QUAVEZAFileUtil.GetFileNameOnly_str(SolvedMapXMLPath, false) + "-trace.txt", false);
             }
 
-            tellaNorCalc.gFullSolveTrace = prevEvAllowSolveExportValue;
+            eVSMCalc.gFullSolveTrace = prevEvAllowSolveExportValue;
 
-            GKIWindowUtils.CallDeallocate(MapObj);
+            QUAVEZAWindowUtils.CallDeallocate(MapObj);
             return triggeredWarning;
         }
 
@@ -93,11 +90,11 @@ namespace telroRia
             System.Diagnostics.Debug.WriteLine("Solve - " + (Declares_64bit.GetTickCount() - time1).ToStr());
             time1 = Declares_64bit.GetTickCount();
 
-            SolvedMapXML = (DOMDocument)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("F6D90F11-9C73-11D3-B32E-00C04F990BB4")));
+            SolvedMapXML = new DOMDocument();
             Collection outputCol = new Collection();
             Map.ToKeyedCollection(outputCol, true, true);
-            DOMDocument xmlSolveResults = (DOMDocument)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("F6D90F11-9C73-11D3-B32E-00C04F990BB4")));
-            eVSMNVUHideShow.SerializeCollectionWithKeysToXML(outputCol, ref xmlSolveResults, "Map", GKICollections.NewCollectionKeyByV_col("id"), null);
+            DOMDocument xmlSolveResults = new DOMDocument();
+            eVSMNVUHideShow.SerializeCollectionWithKeysToXML(outputCol, ref xmlSolveResults, "Map", QUAVEZACollections.NewCollectionKeyByV_col("id"), null);
             SolvedMapXML = xmlSolveResults;
             OutMapObj = Map;
             System.Diagnostics.Debug.WriteLine("Save output- " + (Declares_64bit.GetTickCount() - time1));
@@ -126,21 +123,21 @@ namespace telroRia
             double height = 1000;
             double posyFactor = 1;
 
-            ymin = tellaNorCalc.UserStrValue(GKICollections.GetCollectionItem_vnt(XMLCol, "yBase", 0).ToStr());
-            width = GKICollections.GetCollectionItem_vnt(XMLCol, "width", 1500).ToDbl();
-            height = GKICollections.GetCollectionItem_vnt(XMLCol, "height", 1000).ToDbl();
+            ymin = eVSMCalc.UserStrValue(QUAVEZACollections.GetCollectionItem_vnt(XMLCol, "yBase", 0).ToStr());
+            width = QUAVEZACollections.GetCollectionItem_vnt(XMLCol, "width", 1500).ToDbl();
+            height = QUAVEZACollections.GetCollectionItem_vnt(XMLCol, "height", 1000).ToDbl();
             // posyFactor is set from the height but not used below.
             posyFactor = height;
 
             eVSMNVUHideShow.AddKeyedProperty(Map.Properties, width, "width");
             eVSMNVUHideShow.AddKeyedProperty(Map.Properties, height, "height");
-            string stencil = GKICollections.GetCollectionItem_vnt(XMLCol, "stencil", "base").ToStr();
+            string stencil = QUAVEZACollections.GetCollectionItem_vnt(XMLCol, "stencil", "base").ToStr();
             if (stencil != "")
             {
                 eVSMNVUHideShow.AddKeyedProperty(Map.Properties, stencil, "quick-stencil-name");
             }
 
-            eVSMNVUHideShow.AddKeyedProperty(Map.Properties, GKICollections.GetCollectionItem_vnt(XMLCol, "name", ""), "name");
+            eVSMNVUHideShow.AddKeyedProperty(Map.Properties, QUAVEZACollections.GetCollectionItem_vnt(XMLCol, "name", ""), "name");
 
 
             // This small graph only connects sec, min and hr for converting observations; the
@@ -159,10 +156,10 @@ namespace telroRia
 
             // Both "tags" and "name" are required; when either is missing, one warning listing
             // them all is added to Errors and nothing is passed back through OutMapObj.
-            if (GKICollections.ItemsExist_bln(XMLCol, GKICollections.NewCollection_col(new[] { "tags", "name" }), ref required, false) == false)
+            if (QUAVEZACollections.ItemsExist_bln(XMLCol, QUAVEZACollections.NewCollection_col(new[] { "tags", "name" }), ref required, false) == false)
             {
-                GKICustomProperty.Col2Str(required, ref errorStr, ",");
-                Errors.Add(GKIError.NewWarningObj_wrn("Missing " + errorStr + " propert" + (required.Count > 1 ? "ies" : "y") + " found in json string", 1, "tellaNorQuick", "DrawMapFromJSON", null, "", null));
+                QUAVEZACustomProperty.Col2Str(required, ref errorStr, ",");
+                Errors.Add(QUAVEZAError.NewWarningObj_wrn("Missing " + errorStr + " propert" + (required.Count > 1 ? "ies" : "y") + " found in json string", 1, "tellaNorQuick", "DrawMapFromJSON", null, "", null));
                 return triggeredWarning;
             }
 
@@ -171,27 +168,27 @@ namespace telroRia
                 if (XMLCol["products"].GetType().Name != "String")
                 {
                     eVSMNVUHideShow.AddKeyedProperty(Map.ProductData, XMLCol["products"], "products");
-                    GKICollections.RemoveItemFromCollection((Collection)Map.ProductData["products"], "id");
-                    GKICollections.RemoveItemFromCollection((Collection)((Collection)Map.ProductData["products"])["keys"], "id");
+                    QUAVEZACollections.RemoveItemFromCollection((Collection)Map.ProductData["products"], "id");
+                    QUAVEZACollections.RemoveItemFromCollection((Collection)((Collection)Map.ProductData["products"])["keys"], "id");
 
                     eVSMNVUHideShow.AddKeyedProperty(Map.ProductData, XMLCol["product-sets"], "groups");
-                    GKICollections.RemoveItemFromCollection((Collection)((Collection)Map.ProductData["groups"])["keys"], "id");
-                    GKICollections.RemoveItemFromCollection((Collection)Map.ProductData["groups"], "id");
+                    QUAVEZACollections.RemoveItemFromCollection((Collection)((Collection)Map.ProductData["groups"])["keys"], "id");
+                    QUAVEZACollections.RemoveItemFromCollection((Collection)Map.ProductData["groups"], "id");
                 }
                 else
                 {
                     eVSMNVUHideShow.AddKeyedProperty(Map.ProductData, new Collection(), "products");
                     eVSMNVUHideShow.AddKeyedProperty(Map.ProductData, new Collection(), "groups");
-                    GKICollections.AddItemToCollection((Collection)Map.ProductData["products"], new Collection(), "keys");
-                    GKICollections.AddItemToCollection((Collection)Map.ProductData["groups"], new Collection(), "keys");
+                    QUAVEZACollections.AddItemToCollection((Collection)Map.ProductData["products"], new Collection(), "keys");
+                    QUAVEZACollections.AddItemToCollection((Collection)Map.ProductData["groups"], new Collection(), "keys");
                 }
             }
             else
             {
                 eVSMNVUHideShow.AddKeyedProperty(Map.ProductData, new Collection(), "products");
                 eVSMNVUHideShow.AddKeyedProperty(Map.ProductData, new Collection(), "groups");
-                GKICollections.AddItemToCollection((Collection)Map.ProductData["products"], new Collection(), "keys");
-                GKICollections.AddItemToCollection((Collection)Map.ProductData["groups"], new Collection(), "keys");
+                QUAVEZACollections.AddItemToCollection((Collection)Map.ProductData["products"], new Collection(), "keys");
+                QUAVEZACollections.AddItemToCollection((Collection)Map.ProductData["groups"], new Collection(), "keys");
             }
 
             Collection prod = null;
@@ -217,23 +214,23 @@ namespace telroRia
                 prod.Remove("main-set");
                 eVSMNVUHideShow.AddKeyedProperty(prod, prodguid.ToStr(), "id");
                 Collection qz = (Collection)((Collection)Map.ProductData["groups"])[prod["main set"]];
-                GKICollections.AddItemToCollection((Collection)qz["productids"], prod["id"].ToStr(), prod["id"].ToStr());
+                QUAVEZACollections.AddItemToCollection((Collection)qz["productids"], prod["id"].ToStr(), prod["id"].ToStr());
             }
             // The "keys" lists are removed only after both loops, because both loops walk them.
-            GKICollections.RemoveItemFromCollection((Collection)Map.ProductData["products"], "keys");
-            GKICollections.RemoveItemFromCollection((Collection)Map.ProductData["groups"], "keys");
-            eVSMNVUHideShow.AddKeyedProperty(Map.ProductData, GKICollections.GetCollectionItem_vnt(XMLCol, "mergeperc", "0"), "mergeperc");
+            QUAVEZACollections.RemoveItemFromCollection((Collection)Map.ProductData["products"], "keys");
+            QUAVEZACollections.RemoveItemFromCollection((Collection)Map.ProductData["groups"], "keys");
+            eVSMNVUHideShow.AddKeyedProperty(Map.ProductData, QUAVEZACollections.GetCollectionItem_vnt(XMLCol, "mergeperc", "0"), "mergeperc");
 
             // A string value here means the input had no tag children, so it is replaced with an
             // empty collection and the loop below runs zero times.
             if (XMLCol["tags"].GetType().Name != "String")
             {
-                GKICollections.RemoveItemFromCollection((Collection)XMLCol["tags"], "keys");
-                GKICollections.RemoveItemFromCollection((Collection)XMLCol["tags"], "id");
+                QUAVEZACollections.RemoveItemFromCollection((Collection)XMLCol["tags"], "keys");
+                QUAVEZACollections.RemoveItemFromCollection((Collection)XMLCol["tags"], "id");
             }
             else
             {
-                GKICollections.RemoveItemFromCollection(XMLCol, "tags");
+                QUAVEZACollections.RemoveItemFromCollection(XMLCol, "tags");
                 eVSMNVUHideShow.AddKeyedProperty(XMLCol, new Collection(), "tags");
             }
 
@@ -246,11 +243,11 @@ namespace telroRia
                 required = new Collection();
                 // A tag missing any of these fields is skipped with a numbered warning; current
                 // counts every tag, skipped or not.
-                GKICollections.ItemsExist_bln(tagObj, GKICollections.NewCollection_col(new[] { "row-text", "guid", "type", "x", "y" }), ref required, false);
+                QUAVEZACollections.ItemsExist_bln(tagObj, QUAVEZACollections.NewCollection_col(new[] { "row-text", "guid", "type", "x", "y" }), ref required, false);
                 if (required.Count > 0)
                 {
-                    GKICustomProperty.Col2Str(required, ref errorStr, ", ");
-                    Errors.Add(GKIError.NewWarningObj_wrn("Missing " + errorStr + " propert" + (required.Count > 1 ? "ies" : "y") + " found in tag json string (" + current.ToStr() + ")", 1, "tellaNorQuick", "DrawMapFromJSON", null, "", null));
+                    QUAVEZACustomProperty.Col2Str(required, ref errorStr, ", ");
+                    Errors.Add(QUAVEZAError.NewWarningObj_wrn("Missing " + errorStr + " propert" + (required.Count > 1 ? "ies" : "y") + " found in tag json string (" + current.ToStr() + ")", 1, "tellaNorQuick", "DrawMapFromJSON", null, "", null));
                     continue;
                 }
 
@@ -258,9 +255,9 @@ namespace telroRia
                 TempMapTag.Parent = Map;
                 TempMapTag.TagText = tagObj["tag-text"].ToStr();
                 TempMapTag.IsARowText = tagObj["row-text"].ToStr();
-                TempMapTag.IsAllPaths = GKIText.CBoolU(tagObj["is-all-paths"].ToStr());
-                TempMapTag.IsPipeArrow = GKIText.CBoolU(tagObj["is-pipe-arrow"].ToStr());
-                TempMapTag.IsTagSeqArrow = GKIText.CBoolU(tagObj["is-tag-seq-arrow"].ToStr());
+                TempMapTag.IsAllPaths = QUAVEZAText.CBoolU(tagObj["is-all-paths"].ToStr());
+                TempMapTag.IsPipeArrow = QUAVEZAText.CBoolU(tagObj["is-pipe-arrow"].ToStr());
+                TempMapTag.IsTagSeqArrow = QUAVEZAText.CBoolU(tagObj["is-tag-seq-arrow"].ToStr());
                 // A tag counts as a calculation arrow if it is either a pipe arrow or a
                 // tag-sequence arrow.
                 TempMapTag.IsCalcArrow = TempMapTag.IsPipeArrow || TempMapTag.IsTagSeqArrow;
@@ -273,7 +270,7 @@ namespace telroRia
                     foreach (object p in (Collection)tagObj["paths"])
                     {
                         path = p;
-                        GKICollections.AddItemToCollection(TempMapTag.Paths, path.ToStr(), path.ToStr());
+                        QUAVEZACollections.AddItemToCollection(TempMapTag.Paths, path.ToStr(), path.ToStr());
                     }
                 }
                 else
@@ -358,14 +355,14 @@ namespace telroRia
                     foreach (object p in (Collection)tagObj["products"])
                     {
                         productID = p;
-                        GKICollections.AddItemToCollection(TempMapTag.ProductIDs, productID.ToStr(), productID.ToStr());
+                        QUAVEZACollections.AddItemToCollection(TempMapTag.ProductIDs, productID.ToStr(), productID.ToStr());
                     }
                 }
 
                 if (tagObj["nvus"].IsObject() == true)
                 {
-                    GKICollections.RemoveItemFromCollection((Collection)tagObj["nvus"], "keys");
-                    GKICollections.RemoveItemFromCollection((Collection)tagObj["nvus"], "id");
+                    QUAVEZACollections.RemoveItemFromCollection((Collection)tagObj["nvus"], "keys");
+                    QUAVEZACollections.RemoveItemFromCollection((Collection)tagObj["nvus"], "id");
                     Collection nvuObj = null;
                     foreach (object nvu in (Collection)tagObj["nvus"])
                     {
@@ -388,9 +385,9 @@ namespace telroRia
                                 // Each observation is text holding a value and unit; it is
                                 // converted to the measured value's own unit when the graph links
                                 // the two units, and otherwise it is added unconverted.
-                                GKIText.ParseNVUText2(observation.ToStr(), ref val, ref unit, ref dunit);
+                                QUAVEZAText.ParseNVUText2(observation.ToStr(), ref val, ref unit, ref dunit);
                                 double newval = 0;
-                                newval = tellaNorCalc.UserStrValue(val);
+                                newval = eVSMCalc.UserStrValue(val);
                                 if (convGraph.AreUnitsConnected_bln(unit, TempNVU.Unit) == true)
                                 {
                                     convGraph.ConvertUnit(ref newval, unit, TempNVU.Unit);
@@ -402,8 +399,8 @@ namespace telroRia
                         {
                             if (nvuObj["product-values"].IsObject() == true)
                             {
-                                GKICollections.RemoveItemFromCollection((Collection)nvuObj["product-values"], "keys");
-                                GKICollections.RemoveItemFromCollection((Collection)nvuObj["product-values"], "id");
+                                QUAVEZACollections.RemoveItemFromCollection((Collection)nvuObj["product-values"], "keys");
+                                QUAVEZACollections.RemoveItemFromCollection((Collection)nvuObj["product-values"], "id");
                                 // Per-product values replace the measured value's distribution
                                 // with a product list; products without an entry fall back to the
                                 // multi-product default.
@@ -422,7 +419,7 @@ namespace telroRia
                         }
                         // Measured values are keyed by name within the tag, so two with the same
                         // name on one tag clash.
-                        GKICollections.AddItemToCollection(TempMapTag.Data, TempNVU, TempNVU.Name);
+                        QUAVEZACollections.AddItemToCollection(TempMapTag.Data, TempNVU, TempNVU.Name);
 
                     }
                 }
@@ -430,8 +427,8 @@ namespace telroRia
                 sampleRows += 10;
                 // Tags are keyed by tag-text in both Map.Tags and CreateMap, so tag-text must be
                 // unique across the input.
-                GKICollections.AddItemToCollection(Map.Tags, TempMapTag, TempMapTag.TagText);
-                GKICollections.AddItemToCollection(CreateMap, TempMapTag, tagObj["tag-text"].ToStr());
+                QUAVEZACollections.AddItemToCollection(Map.Tags, TempMapTag, TempMapTag.TagText);
+                QUAVEZACollections.AddItemToCollection(CreateMap, TempMapTag, tagObj["tag-text"].ToStr());
 
             }
             // Links are built in a second pass because a tag may name a neighbour that appears
@@ -468,7 +465,7 @@ namespace telroRia
                                 fake.IsTagSeqArrow = true;
                                 fake.TagText = TempMapTag.TagText + "_" + tag2.TagText;
                                 fake.Parent = Map;
-                                GKICollections.AddItemToCollection(Map.Tags, fake, fake.TagText);
+                                QUAVEZACollections.AddItemToCollection(Map.Tags, fake, fake.TagText);
                             }
                             else
                             {
@@ -495,7 +492,7 @@ namespace telroRia
                                 fake = new clseTag();
                                 fake.IsCalcArrow = true;
                                 fake.TagText = tag2.TagText + "_" + TempMapTag.TagText;
-                                GKICollections.AddItemToCollection(Map.Tags, fake, fake.TagText);
+                                QUAVEZACollections.AddItemToCollection(Map.Tags, fake, fake.TagText);
                                 fake.IsCalcArrow = true;
                                 fake.IsTagSeqArrow = true;
                                 fake.Parent = Map;
@@ -529,7 +526,7 @@ namespace telroRia
                                 fake.IsCalcArrow = true;
                                 fake.IsPipeArrow = true;
                                 fake.TagText = TempMapTag.TagText + "_" + tag2.TagText;
-                                GKICollections.AddItemToCollection(Map.Tags, fake, fake.TagText);
+                                QUAVEZACollections.AddItemToCollection(Map.Tags, fake, fake.TagText);
                                 fake.Parent = Map;
 
                             }
@@ -559,7 +556,7 @@ namespace telroRia
                                 fake.IsCalcArrow = true;
                                 fake.IsPipeArrow = true;
                                 fake.TagText = tag2.TagText + "_" + TempMapTag.TagText;
-                                GKICollections.AddItemToCollection(Map.Tags, fake, fake.TagText);
+                                QUAVEZACollections.AddItemToCollection(Map.Tags, fake, fake.TagText);
                                 fake.Parent = Map;
                             }
                             else
@@ -593,8 +590,8 @@ namespace telroRia
             }
 
             Collection currEdge = null;
-            GKICollections.RemoveItemFromCollection((Collection)XMLCol["unit-edges"], "keys");
-            GKICollections.RemoveItemFromCollection((Collection)XMLCol["unit-edges"], "id");
+            QUAVEZACollections.RemoveItemFromCollection((Collection)XMLCol["unit-edges"], "keys");
+            QUAVEZACollections.RemoveItemFromCollection((Collection)XMLCol["unit-edges"], "id");
             foreach (object edge in (Collection)XMLCol["unit-edges"])
             {
                 currEdge = (Collection)edge;
@@ -613,15 +610,15 @@ namespace telroRia
             if (XMLCol.ItemExist_bln("NUM") == true)
             {
                 Map.NUMCurrSet = (Collection)XMLCol["NUM"];
-                GKICollections.RemoveItemFromCollection((Collection)Map.NUMCurrSet["NUMNameCol"], "keys");
-                GKICollections.RemoveItemFromCollection((Collection)Map.NUMCurrSet["NUMNameCol"], "id");
-                GKICollections.RemoveItemFromCollection((Collection)Map.NUMCurrSet["NUMNameCol"], "name");
-                GKICollections.RemoveItemFromCollection((Collection)Map.NUMCurrSet["NUMUnitCol"], "keys");
-                GKICollections.RemoveItemFromCollection((Collection)Map.NUMCurrSet["NUMUnitCol"], "id");
-                GKICollections.RemoveItemFromCollection((Collection)Map.NUMCurrSet["NUMUnitCol"], "name");
-                GKICollections.RemoveItemFromCollection((Collection)Map.NUMCurrSet["NUMEqnCol"], "keys");
-                GKICollections.RemoveItemFromCollection((Collection)Map.NUMCurrSet["NUMEqnCol"], "id");
-                GKICollections.RemoveItemFromCollection((Collection)Map.NUMCurrSet["NUMEqnCol"], "name");
+                QUAVEZACollections.RemoveItemFromCollection((Collection)Map.NUMCurrSet["NUMNameCol"], "keys");
+                QUAVEZACollections.RemoveItemFromCollection((Collection)Map.NUMCurrSet["NUMNameCol"], "id");
+                QUAVEZACollections.RemoveItemFromCollection((Collection)Map.NUMCurrSet["NUMNameCol"], "name");
+                QUAVEZACollections.RemoveItemFromCollection((Collection)Map.NUMCurrSet["NUMUnitCol"], "keys");
+                QUAVEZACollections.RemoveItemFromCollection((Collection)Map.NUMCurrSet["NUMUnitCol"], "id");
+                QUAVEZACollections.RemoveItemFromCollection((Collection)Map.NUMCurrSet["NUMUnitCol"], "name");
+                QUAVEZACollections.RemoveItemFromCollection((Collection)Map.NUMCurrSet["NUMEqnCol"], "keys");
+                QUAVEZACollections.RemoveItemFromCollection((Collection)Map.NUMCurrSet["NUMEqnCol"], "id");
+                QUAVEZACollections.RemoveItemFromCollection((Collection)Map.NUMCurrSet["NUMEqnCol"], "name");
             }
             // Runs last, since it needs the tags, paths and product groups loaded above.
             Map.PopulateProductsByPath();
