@@ -40,17 +40,27 @@ namespace MigrationSupport
             LockReadWrite = 0
         }
 
+        private static readonly System.Collections.Generic.Dictionary<int, System.IO.FileStream> OpenFiles = new System.Collections.Generic.Dictionary<int, System.IO.FileStream>();
+
         /// <summary>
-        /// Opening, closing and InputString touch no file. InputString always returns the empty
-        /// string.
+        /// Opens the file under its number, as Basic's Open for Binary: created when missing, for
+        /// reading and writing, locked against others (the only access and share declared).
+        /// FileClose closes it. InputString touches no file and always returns the empty string.
         /// </summary>
         public static void FileOpen(int FileNum, string Filename, OpenMode OMode, OpenAccess OAccess, OpenShare OShare, int num)
         {
-
+            OpenFiles.Add(FileNum, new System.IO.FileStream(Filename, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite, System.IO.FileShare.None));
         }
         public static void FileClose(params int[] FileNums)
         {
-
+            foreach (int FileNum in FileNums)
+            {
+                if (OpenFiles.TryGetValue(FileNum, out System.IO.FileStream stream))
+                {
+                    stream.Close();
+                    OpenFiles.Remove(FileNum);
+                }
+            }
         }
 
         public static string InputString(int FileNum, int length)

@@ -4,26 +4,14 @@ using System.Windows.Forms;
 namespace MigrationSupport
 {
     /// <summary>
-    /// Inert error object: Number always reads 0 and Description always reads empty. Assignments,
-    /// Raise and Clear have no effect.
+    /// An error object, as Basic's Err: Number and Description of the last error, 0 and empty
+    /// after Clear.
     /// </summary>
     public class GlobalExceptionInstance
     {
-        public int Number
-        {
-            get => 0;
-            set
-            {
-            }
-        }
+        public int Number { get; set; }
 
-        public string Description
-        {
-            get => String.Empty;
-            set
-            {
-            }
-        }
+        public string Description { get; set; } = String.Empty;
 
         public void Raise (int Number, ref object Source, ref object Description, ref object HelpFile, ref object HelpContext)
         {
@@ -31,6 +19,8 @@ namespace MigrationSupport
 
         public void Clear ()
         {
+            Number = 0;
+            Description = String.Empty;
         }
 
     }

@@ -143,12 +143,14 @@ namespace MigrationSupport
         }
         /// <summary>
         /// A double passes through unchanged. A string is parsed, and a failed parse gives 0. Any
-        /// other type fails the string cast.
+        /// other type is converted as a number.
         /// </summary>
         public static double ToDbl(this object Expression)
         {
             if (Expression.GetType() == typeof(double))
                 return (double)Expression;
+            if (!(Expression is string))
+                return Convert.ToDouble(Expression);
 
             if (Double.TryParse((string)Expression, out double result))
                 return result;
@@ -159,6 +161,8 @@ namespace MigrationSupport
         {
             if (Expression.GetType().Name == "Int32")
                 return (int)Expression;
+            if (!(Expression is string))
+                return Convert.ToInt32(Expression);
 
             if (Int32.TryParse((string)Expression, out int result))
                 return result;
@@ -200,7 +204,7 @@ namespace MigrationSupport
         {
             return Expression.Replace(Find, Replacement);
         }
-        public static int InStrRev(this string StringCheck, string StringMatch, int Start = 0, StringComparison Compare = StringComparison.CurrentCulture)
+        public static int InStrRev(this string StringCheck, string StringMatch, int Start = -1, StringComparison Compare = StringComparison.CurrentCulture)
         {
             // Always compares as Text, whatever Compare holds.
             return Strings.InStrRev(StringCheck, StringMatch, Start, Microsoft.VisualBasic.CompareMethod.Text);

@@ -147,8 +147,8 @@ namespace MigrationSupport
             }
         }
         /// <summary>
-        /// Null is not an object here. Primitive types such as int and double return true. Of the
-        /// other types, only String and DateTime return false.
+        /// Null is not an object here, nor, as in Basic, a value of a primitive type such as int,
+        /// double or bool. Of the other types, only String and DateTime return false.
         /// </summary>
         public static bool IsObject(object Expression)
         {
@@ -173,16 +173,27 @@ namespace MigrationSupport
             }
             else
             {
-                return true;
+                return false;
             }
         }
 
         /// <summary>
-        /// Never runs the action and always returns false.
+        /// Basic's On Error Resume Next: clears the error, runs the action, and records an
+        /// exception in GlobalException instead of letting it out. True when one was recorded.
         /// </summary>
         public static bool ResumeNext(Action action)
         {
-            return false;
+            GlobalException.Clear();
+            try
+            {
+                action();
+                return false;
+            }
+            catch (Exception excp)
+            {
+                GlobalException.Initialize(excp);
+                return true;
+            }
         }
 
         /// <summary>

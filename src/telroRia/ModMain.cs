@@ -486,16 +486,16 @@ namespace telroRia
                 // Uses file number 1, so it must not run while another open file uses that number.
                 global::MigrationSupport.FileSystem.FileOpen(1, strFileName, global::MigrationSupport.FileSystem.OpenMode.Binary, global::MigrationSupport.FileSystem.OpenAccess.ReadWrite, global::MigrationSupport.FileSystem.OpenShare.LockReadWrite, -1);
                 global::MigrationSupport.FileSystem.FileClose(new int[] { 1 });
-                if (GlobalException.Instance.Number != 0)
-                {
-                    FileLocked_bln = true;
-                    GlobalException.Clear();
-                }
-                else
-                {
-                    FileLocked_bln = false;
-                }
             } );
+            if (GlobalException.Instance.Number != 0)
+            {
+                FileLocked_bln = true;
+                GlobalException.Clear();
+            }
+            else
+            {
+                FileLocked_bln = false;
+            }
             return FileLocked_bln;
         }
     }

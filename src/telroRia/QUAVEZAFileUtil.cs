@@ -63,7 +63,7 @@ namespace telroRia
 
         /// <summary>
         /// The folder is returned with its trailing backslash, as in "C:\a\". A bare name with no
-        /// separator comes back unchanged.
+        /// separator has no folder and gives the empty string.
         /// </summary>
         public static string GetFileFolder_str(string FullFilePath)
         {
@@ -83,7 +83,7 @@ namespace telroRia
             }
             else
             {
-                GetFileFolder_str = FullFilePath;
+                GetFileFolder_str = "";
             }
 
             return GetFileFolder_str;
