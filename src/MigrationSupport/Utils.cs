@@ -197,10 +197,11 @@ namespace MigrationSupport
         }
 
         /// <summary>
-        /// Nothing is stored.
+        /// Stores the setting where GetSetting reads it (Basic's settings store).
         /// </summary>
         public static void SaveSetting(String AppName, String Section, String Key, String Setting)
         {
+            Microsoft.VisualBasic.Interaction.SaveSetting(AppName, Section, Key, Setting);
         }
 
         public enum CallType

@@ -61,7 +61,7 @@ namespace telroRia
                             // Reuses the stored last input and output so the solve below runs as
                             // if -f and -o had been typed.
                             eVSMNVUHideShow.AddKeyedProperty(Args, global::MigrationSupport.Utils.GetSetting("telroRia", "General", "LastInput", string.Empty), "f", true, false);
-                            eVSMNVUHideShow.AddKeyedProperty(Args, global::MigrationSupport.Utils.GetSetting("telroRia", "General", "lastOutput", string.Empty), "o", true, false);
+                            eVSMNVUHideShow.AddKeyedProperty(Args, global::MigrationSupport.Utils.GetSetting("telroRia", "General", "LastOutput", string.Empty), "o", true, false);
                         }
                         else
                         {

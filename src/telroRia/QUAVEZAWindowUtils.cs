@@ -8,7 +8,8 @@ namespace telroRia
     public static class QUAVEZAWindowUtils
     {
         /// <summary>
-        /// Nothing is displayed; the DefaultInBatch answer is always returned.
+        /// Shows a message box with the buttons, icon and default button that Buttons asks for and
+        /// returns the answer. In Batch run mode nothing is shown and DefaultInBatch is returned.
         /// </summary>
         public static System.Windows.Forms.DialogResult Msgbox(
             string Prompt,
@@ -21,7 +22,11 @@ namespace telroRia
             DialogResult result = DialogResult.None;
             if (Title == "")
                 Title = "eVSM";
-            result = DefaultInBatch;
+            if (eVSMBatch.g_lRunMode == (int)eVSMBatch.g_eMode.Batch)
+                return DefaultInBatch;
+            // MsgBoxStyle holds the Windows message box flags: buttons in the low bits, then the
+            // icon, then the default button.
+            result = MessageBox.Show(Prompt, Title, (MessageBoxButtons)((int)Buttons & 0x7), (MessageBoxIcon)((int)Buttons & 0x70), (MessageBoxDefaultButton)((int)Buttons & 0x300));
             return result;
         }
         public static string guid()
