@@ -12,8 +12,6 @@ namespace Scripting
 
         public Folder GetFolder(string FolderPath)
         {
-            if (!System.IO.Directory.Exists(FolderPath))
-                throw new System.IO.DirectoryNotFoundException("Path not found: " + FolderPath);
             return new Folder(FolderPath);
         }
 
