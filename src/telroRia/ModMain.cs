@@ -127,11 +127,14 @@ namespace telroRia
             string InputToFullPath_str = "";
             // Returns the full input file path in case a relative path was given
             Bill.g_bRunOK = true;
+            // Where "/" is the directory separator (Mono on Linux), a path that begins with "/" is
+            // already full and is returned as given, so it reads the same when a re-run stores it.
+            if (System.IO.Path.DirectorySeparatorChar == '/' && SystemExtensions.Left(Path, 1) == "/") return Path;
             // Forward slashes are turned into backslashes first so the drive test and the join
             // below see one separator style.
             Path = SystemExtensions.ReplaceStr(Path, "/", @"\", 1, -1, StringComparison.CurrentCulture);
-            // A path without a drive colon is treated as relative and prefixed with the current
-            // directory; a backslash is added only when the path lacks a leading one, e.g.
+            // Any other path without a drive colon is treated as relative and prefixed with the
+            // current directory; a backslash is added only when the path lacks a leading one, e.g.
             // "out.xml" in C:\work gives C:\work\out.xml.
             if (!SystemExtensions.LikeInsensitive(Path, "*:\\*")) InputToFullPath_str = global::MigrationSupport.FileSystem.CurDir() + (SystemExtensions.LCase(SystemExtensions.Left(Path, 1)) != SystemExtensions.LCase(@"\") ? @"\" : "") + Path; else InputToFullPath_str = Path;
             return InputToFullPath_str;

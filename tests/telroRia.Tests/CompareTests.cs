@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Microsoft.VisualBasic;
 using Xunit;
@@ -25,6 +26,10 @@ namespace telroRia.Tests
             string[] report = File.ReadAllLines(Path.Combine(folder, "report.txt"));
             Assert.EndsWith("sample_SOLVED.xml parsed successfully", report[0]);
             Assert.Equal("No problems found", report[report.Length - 1]);
+
+            string full = Path.Combine(folder, "full.txt");
+            Assert.Equal(0, Run(Path.GetTempPath(), "-f \"" + Path.Combine(folder, "sample_SOLVED.xml") + "\" -c \"" + Path.Combine(folder, "sample_SOLVED.xml") + "\" -r \"" + full + "\"", out output));
+            Assert.Equal("No problems found", File.ReadAllLines(full).Last());
         }
 
         [Fact]

@@ -15,6 +15,10 @@ namespace telroRia.Tests
 
             Assert.Equal(folder + "\\sample.xml", Utils.GetSetting("telroRia", "General", "LastInput", ""));
             Assert.Equal(folder + "\\out.xml", Utils.GetSetting("telroRia", "General", "LastOutput", ""));
+            string input = Path.Combine(folder, "sample.xml"), solved = Path.Combine(folder, "out.xml");
+            Assert.Equal(0, Run(Path.GetTempPath(), "-f \"" + input + "\" -o \"" + solved + "\"", out output));
+            Assert.Equal(input, Utils.GetSetting("telroRia", "General", "LastInput", ""));
+            Assert.Equal(solved, Utils.GetSetting("telroRia", "General", "LastOutput", ""));
 
             File.Delete(Path.Combine(folder, "out.xml"));
             eVSMBatch.g_lRunMode = (int)eVSMBatch.g_eMode.Batch;
