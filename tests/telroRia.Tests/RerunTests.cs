@@ -20,7 +20,7 @@ namespace telroRia.Tests
             Assert.Equal(input, Utils.GetSetting("telroRia", "General", "LastInput", ""));
             Assert.Equal(solved, Utils.GetSetting("telroRia", "General", "LastOutput", ""));
 
-            File.Delete(Path.Combine(folder, "out.xml"));
+            File.Delete(solved);
             eVSMBatch.g_lRunMode = (int)eVSMBatch.g_eMode.Batch;
             try
             {
@@ -30,7 +30,7 @@ namespace telroRia.Tests
             {
                 eVSMBatch.g_lRunMode = (int)eVSMBatch.g_eMode.Normal;
             }
-            Assert.False(File.Exists(Path.Combine(folder, "out.xml")));
+            Assert.False(File.Exists(solved));
         }
     }
 }
