@@ -109,7 +109,7 @@ namespace MigrationSupport
         {
             return Utils.IsObject(Expression);
         }
-        public static int InStr(this string String1, string String2, int Start = 0, StringComparison Compare = StringComparison.CurrentCulture)
+        public static int InStr(this string String1, string String2, int Start = 1, StringComparison Compare = StringComparison.CurrentCulture)
         {
             // The StringComparison value is cast straight to CompareMethod, so CurrentCulture (0)
             // gives Binary and CurrentCultureIgnoreCase (1) gives Text.
@@ -127,11 +127,12 @@ namespace MigrationSupport
             return s.Length;
         }
         /// <summary>
-        /// Start is 1-based as in Basic: Mid("abcdef", 2, 3) gives "bcd".
+        /// Start is 1-based as in Basic: Mid("abcdef", 2, 3) gives "bcd". Without a length, or
+        /// with one that runs past the end, it gives the rest of the text.
         /// </summary>
-        public static string Mid(this string Str, int Start, int Length = 0)
+        public static string Mid(this string Str, int Start, int Length = -1)
         {
-            return Str.Substring(Start - 1, Length);
+            return Length < 0 ? Strings.Mid(Str, Start) : Strings.Mid(Str, Start, Length);
         }
         public static string TrimB(this string String)
         {
@@ -197,12 +198,13 @@ namespace MigrationSupport
         }
         public static string Right(this string Str, int Length)
         {
-            // Takes the last Length characters: Right("abcdef", 2) gives "ef".
-            return Str.Substring(Str.Length - Length, Length);
+            // Takes the last Length characters: Right("abcdef", 2) gives "ef", Right("ef", 5) "ef".
+            return Strings.Right(Str, Length);
         }
-        public static string ReplaceStr(this string Expression, string Find, string Replacement, int Start = 0, int Count = 0, StringComparison Compare = StringComparison.CurrentCulture)
+        public static string ReplaceStr(this string Expression, string Find, string Replacement, int Start = 1, int Count = -1, StringComparison Compare = StringComparison.CurrentCulture)
         {
-            return Expression.Replace(Find, Replacement);
+            // Basic's Replace, which gives null for empty text; Compare is cast as in InStr.
+            return Strings.Replace(Expression, Find, Replacement, Start, Count, (Microsoft.VisualBasic.CompareMethod)Compare) ?? "";
         }
         public static int InStrRev(this string StringCheck, string StringMatch, int Start = -1, StringComparison Compare = StringComparison.CurrentCulture)
         {
@@ -215,13 +217,10 @@ namespace MigrationSupport
         }
         public static decimal ToDec(this object Expression)
         {
-            // Breaks into an attached debugger on every call, before converting.
-            Utils.StopFunc();
             return Convert.ToDecimal(Expression);
         }
         public static double Fix(this object Number)
         {
-            System.Diagnostics.Debugger.Break();
             return Conversion.Fix((double)Number);
         }
         public static string Str(this object Number)

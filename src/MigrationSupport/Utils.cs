@@ -133,10 +133,12 @@ namespace MigrationSupport
 
         /// <summary>
         /// A string counts as numeric only if it parses as a double. Every other value type, such
-        /// as bool or DateTime, counts as numeric.
+        /// as bool or DateTime, counts as numeric; null does not.
         /// </summary>
         public static bool IsNumeric(object Expression)
         {
+            if (Expression == null)
+                return false;
             if (Expression.GetType().Name == "String")
             {
                 return Double.TryParse((string)Expression, out _);

@@ -386,7 +386,7 @@ namespace telroRia
                 string TargetTxt = ""; //text without number;
                 // TargetTxt is everything after the first space, i.e. the text without the number.
                 // For example, "100 lb/in in kg/m" gives "lb/in in kg/m".
-                TargetTxt = SystemExtensions.Mid(Text, Space + 1, 0);
+                TargetTxt = SystemExtensions.Mid(Text, Space + 1);
                 if (TargetTxt.LikeInsensitive("* in *"))
                 {
                     // Try to find SourceUnit / SourceDUnit  in TargetUnit / TargetDUnit and reverse
@@ -398,7 +398,7 @@ namespace telroRia
                     // The source units are the text before " in" and the target units the text
                     // after " in ". The 4 skips the four characters of " in ".
                     SourceUnitAndDUnit = SystemExtensions.Left(TargetTxt, TargetTxt.InStr(" in", 1, StringComparison.CurrentCultureIgnoreCase) - 1);
-                    TargetUnitAndDUnit = SystemExtensions.Mid(TargetTxt, TargetTxt.InStr(" in ", 1, StringComparison.CurrentCultureIgnoreCase) + 4, 0);
+                    TargetUnitAndDUnit = SystemExtensions.Mid(TargetTxt, TargetTxt.InStr(" in ", 1, StringComparison.CurrentCultureIgnoreCase) + 4);
                     eVSMUnitFractions.BreakExcelUnit(ref SourceUnit, ref SourceDUnit, SourceUnitAndDUnit);
                     eVSMUnitFractions.BreakExcelUnit(ref TargetUnit, ref TargetDUnit, TargetUnitAndDUnit);
 					clsUnitNode un = null;

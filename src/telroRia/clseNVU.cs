@@ -337,7 +337,7 @@ namespace telroRia
                         if (model.ActiveProduct != null)
                             productId = SystemExtensions.ToStr(model.ActiveProduct["id"]);
                         if (nameHasDot)
-                            productId = SystemExtensions.Mid(Name, SystemExtensions.InStr(Name, ".", 1, StringComparison.CurrentCultureIgnoreCase) + 1, 0);
+                            productId = SystemExtensions.Mid(Name, SystemExtensions.InStr(Name, ".", 1, StringComparison.CurrentCultureIgnoreCase) + 1);
 
                         object productValue = "";
                         bool productFound = false;
@@ -2869,7 +2869,7 @@ namespace telroRia
         public bool SplitExcelIf(string FunctionCall, ref string BoolPart, ref string TruePart, ref string FalsePart, string RemainderStr)
         {
             string arguments = SystemExtensions.Left(FunctionCall, SystemExtensions.Len(FunctionCall) - 1);
-            arguments = SystemExtensions.Mid(arguments, 4, 0);
+            arguments = SystemExtensions.Mid(arguments, 4);
 
             int depth = 0;
             string part = "";
