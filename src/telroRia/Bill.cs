@@ -26,8 +26,7 @@ namespace telroRia
             int lCtr = 0;
             int lParenCt = 0;
 
-            // The scan does not stop at a match, so the result is the last position where a
-            // CloseChar occurs at depth zero.
+            // The scan stops at the first CloseChar at depth zero: the one that matches.
             for (lCtr = Start; lCtr <= Strings.Len(Strg); lCtr++)
             {
                 string cThisChar = "";
@@ -48,6 +47,7 @@ namespace telroRia
                     else
                     {
                         nRetval = lCtr;
+                        break;
                     }
                 }
             }
@@ -471,7 +471,7 @@ namespace telroRia
                                 // come the tags, up to ")". Each field must be non-blank.
                                 lCtx = Strings.InStr(sFunctionConv, "(", CompareMethod.Text) + 1;
                                 lSemiColonLoc = Strings.InStr(lCtx + 1, sFunctionConv, ";", CompareMethod.Text);
-                                sVariableName = Strings.Mid(sFunctionConv, lCtx, lSemiColonLoc - lCtx);
+                                sVariableName = Strings.Mid(sFunctionConv, lCtx, Math.Max(lSemiColonLoc - lCtx, 0));
                                 if (!(sVariableName != "" & lCtx != 0 & lSemiColonLoc != 0) | MigrationSupport.GlobalException.Instance.Number != 0)
                                 {
                                     sError = "Error in LTS function. Format should be LTS(Var. Name; Units; Default; Skip Eqn; Range Function; Tags [seperated by commas])";
@@ -480,7 +480,7 @@ namespace telroRia
 
                                 lCtx = lSemiColonLoc + 1;
                                 lSemiColonLoc = Strings.InStr(lCtx + 1, sFunctionConv, ";", CompareMethod.Text);
-                                sUnitName = Strings.Mid(sFunctionConv, lCtx, lSemiColonLoc - lCtx);
+                                sUnitName = Strings.Mid(sFunctionConv, lCtx, Math.Max(lSemiColonLoc - lCtx, 0));
                                 if (!(sUnitName != "" & lSemiColonLoc != 0) | MigrationSupport.GlobalException.Instance.Number != 0)
                                 {
                                     sError = "Error in LTS function. Format should be LTS(Var. Name; Units; Default; Skip Eqn; Range Function; Tags [seperated by commas])";
@@ -489,7 +489,7 @@ namespace telroRia
 
                                 lCtx = lSemiColonLoc + 1;
                                 lSemiColonLoc = Strings.InStr(lCtx + 1, sFunctionConv, ";", CompareMethod.Text);
-                                sDefault = Strings.Mid(sFunctionConv, lCtx, lSemiColonLoc - lCtx);
+                                sDefault = Strings.Mid(sFunctionConv, lCtx, Math.Max(lSemiColonLoc - lCtx, 0));
                                 if (!(sDefault != "" & lSemiColonLoc != 0) | MigrationSupport.GlobalException.Instance.Number != 0)
                                 {
                                     sError = "Error in LTS function. Format should be LTS(Var. Name; Units; Default; Skip Eqn; Range Function; Tags [seperated by commas])";
@@ -498,7 +498,7 @@ namespace telroRia
 
                                 lCtx = lSemiColonLoc + 1;
                                 lSemiColonLoc = Strings.InStr(lCtx + 1, sFunctionConv, ";", CompareMethod.Text);
-                                sSkipEqn = Strings.Mid(sFunctionConv, lCtx, lSemiColonLoc - lCtx);
+                                sSkipEqn = Strings.Mid(sFunctionConv, lCtx, Math.Max(lSemiColonLoc - lCtx, 0));
                                 if (!(sSkipEqn != "" & lSemiColonLoc != 0) | MigrationSupport.GlobalException.Instance.Number != 0)
                                 {
                                     sError = "Error in LTS function. Format should be LTS(Var. Name; Units; Default; Skip Eqn; Range Function; Tags [seperated by commas])";
@@ -515,7 +515,7 @@ namespace telroRia
 
                                 lCtx = lSemiColonLoc + 1;
                                 lSemiColonLoc = Strings.InStr(lCtx + 1, sFunctionConv, ";", CompareMethod.Text);
-                                sRangeFunction = Strings.Mid(sFunctionConv, lCtx, lSemiColonLoc - lCtx);
+                                sRangeFunction = Strings.Mid(sFunctionConv, lCtx, Math.Max(lSemiColonLoc - lCtx, 0));
                                 if (!(sRangeFunction != "" & lSemiColonLoc != 0) | MigrationSupport.GlobalException.Instance.Number != 0)
                                 {
                                     sError = "Error in LTS function. Format should be LTS(Var. Name; Units; Default; Skip Eqn; Range Function; Tags [seperated by commas])";
@@ -524,7 +524,7 @@ namespace telroRia
 
                                 lCtx = lSemiColonLoc + 1;
                                 lSemiColonLoc = Strings.InStr(lCtx + 1, sFunctionConv, ")", CompareMethod.Text);
-                                sTags = Strings.Mid(sFunctionConv, lCtx, lSemiColonLoc - lCtx);
+                                sTags = Strings.Mid(sFunctionConv, lCtx, Math.Max(lSemiColonLoc - lCtx, 0));
                                 if (!(sTags != "" & lSemiColonLoc != 0) | MigrationSupport.GlobalException.Instance.Number != 0)
                                 {
                                     sError = "Error in LTS function. Format should be LTS(Var. Name; Units; Default; Skip Eqn; Range Function; Tags [seperated by commas])";
@@ -676,8 +676,8 @@ namespace telroRia
 
             Microsoft.VisualBasic.Collection colArgObj = null;
             colArgObj = (Microsoft.VisualBasic.Collection)colFuncArgObj["args"];
-            // Too few arguments only records the usage message. The loop below still runs over the
-            // catalogue arguments.
+            // Too few arguments record the usage message. The loop below stops at the last typed
+            // argument.
             if (colArgsLocal.Count < ((Microsoft.VisualBasic.Collection)colFuncArgObj["args"]).Count)
             {
                 sError = sFuncMessage;
@@ -725,12 +725,14 @@ namespace telroRia
             {
                 // Arguments are matched by position: the i-th typed argument goes with the i-th
                 // catalogue entry.
+                if (i > colArgsLocal.Count)
+                    break;
                 sVar = SystemExtensions.ToStr(colArgsLocal[i]);
                 if (!Operators.LikeString(SystemExtensions.ToStr(thecol["key"]), "UNIT", CompareMethod.Text))
                 {
                     switch (SystemExtensions.ToStr(thecol["key"]))
                     {
-                        case "SKIP":
+                        case "SKIPEQN":
                             {
                                 if (!Operators.LikeString(sVar, "SKIP", CompareMethod.Text) && !Operators.LikeString(sVar, "APPLY", CompareMethod.Text))
                                 {

@@ -266,7 +266,9 @@ namespace telroRia
                     if (QUAVEZACollections.ItemExist_bln(UnitConvPathCache, CacheKey))
                     {
                         Conversion = (Convert.ToDouble(UnitConvValCache[CacheKey]));
-                        Path = ((Microsoft.VisualBasic.Collection)UnitConvPathCache[CacheKey]);
+                        if (Path != null && UnitConvPathCache[CacheKey] is Microsoft.VisualBasic.Collection CachedPath)
+                            foreach (object CachedEdge in CachedPath)
+                                Path.Add(CachedEdge);
                         PathStr = ((string)UnitConvStrCache[CacheKey]);
                         Found = ((bool)UnitConvFoundCache[CacheKey]);
                         return false;
@@ -289,7 +291,7 @@ namespace telroRia
                 Conversion = 1;
                 PathStr = "1";
 
-                GetConversionValue(FromUnitNode, ToUnitNode, ref Conversion, ref Found, Path, PathStr, IgnoreUnfilledErr);
+                GetConversionValue(FromUnitNode, ToUnitNode, ref Conversion, ref Found, Path, ref PathStr, IgnoreUnfilledErr);
 
                 if (CacheConnnectedUnits)
                 {
@@ -380,7 +382,7 @@ namespace telroRia
 			if (QUAVEZACollections.ItemExist_bln(Units, FromUnitStr.ToLower()) == false) {
 				if (QUAVEZACollections.ItemExist_bln(CoUnitsStr, FromUnitStr) == false && ReturnOnlyConnected == false) {
 					if (ReturnNodeObjs) {
-						CoUnitsStr.Add(Units[FromUnitStr], FromUnitStr.ToLower());
+						CoUnitsStr.Add(new clsUnitNode { Unit = FromUnitStr }, FromUnitStr.ToLower());
 					} else {
 						CoUnitsStr.Add(FromUnitStr, FromUnitStr.ToLower());
 					}
@@ -465,7 +467,7 @@ namespace telroRia
 		////' description:      Given a unit graph and two units recursively find
 		////'                   the path that converts between the two
 		////'********************************************************************
-        private bool GetConversionValue(clsUnitNode FromUnit, clsUnitNode ToUnit, ref double Conversion, ref bool Found, Microsoft.VisualBasic.Collection Path = null, string PathStr = "", bool IgnoreUnfilledErr = false)
+        private bool GetConversionValue(clsUnitNode FromUnit, clsUnitNode ToUnit, ref double Conversion, ref bool Found, Microsoft.VisualBasic.Collection Path, ref string PathStr, bool IgnoreUnfilledErr = false)
         {
           
             // Depth-first search, entered with Conversion equal to 1. The first loop tests
@@ -578,7 +580,7 @@ namespace telroRia
 					////'If recursive call to GetUnitConversion fails, then try remaining edges.
 					if (Edge.FromUnit.Equals(FromUnit))
 					{
-						GetConversionValue(Edge.ToUnit, ToUnit, ref NestedConv, ref Found, Path, PathStr, IgnoreUnfilledErr);
+						GetConversionValue(Edge.ToUnit, ToUnit, ref NestedConv, ref Found, Path, ref PathStr, IgnoreUnfilledErr);
 						if (Found)
 						{
 							bool IsNum = false;
@@ -608,7 +610,7 @@ namespace telroRia
 					}
 					else
 					{
-						GetConversionValue(Edge.FromUnit, ToUnit, ref NestedConv, ref Found, Path, PathStr, IgnoreUnfilledErr);
+						GetConversionValue(Edge.FromUnit, ToUnit, ref NestedConv, ref Found, Path, ref PathStr, IgnoreUnfilledErr);
 						if (Found)
 						{
 							bool IsNum = false;
@@ -659,8 +661,8 @@ namespace telroRia
 				MatchedName = Node.Unit;
 			} else {
 				SimilarUnits = new Microsoft.VisualBasic.Collection();
-				SimilarUnits.Add(QUAVEZACollections.NewCollectionKeyByV_col("s", "Sec", "Secs", "Second", "Seconds", "'"));
-				SimilarUnits.Add(QUAVEZACollections.NewCollectionKeyByV_col("m", "Min", "Mins", "Minute", "Minutes", (char)34));
+				SimilarUnits.Add(QUAVEZACollections.NewCollectionKeyByV_col("s", "Sec", "Secs", "Second", "Seconds", (char)34));
+				SimilarUnits.Add(QUAVEZACollections.NewCollectionKeyByV_col("m", "Min", "Mins", "Minute", "Minutes", "'"));
 				SimilarUnits.Add(QUAVEZACollections.NewCollectionKeyByV_col("h", "Hr", "Hrs", "Hour", "Hours"));
 				SimilarUnits.Add(QUAVEZACollections.NewCollectionKeyByV_col("d", "Day", "Days"));
 				SimilarUnits.Add(QUAVEZACollections.NewCollectionKeyByV_col("w", "Wk", "Week", "Wks", "Weeks"));

@@ -172,9 +172,8 @@ public static class QUAVEZAMath
 		}
 
     /// <summary>
-    /// Array arguments are walked as collections, so the cast fails for a real array. ResumeNext
-    /// then skips the failing step. A null fvMax compares as 0, so for all-negative values the
-    /// first value is set through the null branch.
+    /// Array arguments are walked element by element. A null fvMax compares as 0, so for
+    /// all-negative values the first value is set through the null branch.
     /// </summary>
     public static object Max(params object[] avValues)
 	{
@@ -188,13 +187,13 @@ public static class QUAVEZAMath
             {
                 if (avValue is Array)
                 {
-                    foreach (var elem in (Microsoft.VisualBasic.Collection)avValue)
+                    foreach (var elem in (Array)avValue)
                     {
                         vThisElement = elem;
                         fvMax = telroRia.QUAVEZAMath.Max(vThisElement, fvMax);
                     }
                 }
-                else if (avValue.ToDbl() > fvMax.ToDbl())
+                else if ((avValue ?? 0d).ToDbl() > (fvMax ?? 0d).ToDbl())
                 {
                     if (avValue != null)
                         fvMax = avValue;
@@ -214,7 +213,7 @@ public static class QUAVEZAMath
 	{
 		double RoundDown_dbl = 0;
 		// Truncates toward minus infinity at NumPlaces decimals, so 2.789 with 2 places gives 2.78
-		// and -2.781 gives -2.79. The int cast limits NUM*10^NumPlaces to the Int32 range.
+		// and -2.781 gives -2.79.
 		RoundDown_dbl = AsymDown(NUM.ToDec(), Math.Pow(10, NumPlaces)).ToDbl();
 		return RoundDown_dbl;
 	}
@@ -222,7 +221,7 @@ public static class QUAVEZAMath
 	// asymetrically like the integer function
 	static decimal AsymDown(decimal X, double Factor = 1)
 	{
-		return (((int) Math.Floor(X.ToDbl() * Factor)) / Factor).ToDec();
+		return Math.Floor(X * (decimal)Factor) / (decimal)Factor;
 	}
 	
 	
@@ -333,11 +332,11 @@ public static class QUAVEZAMath
 	// symetrically like the integer function
 	static decimal SymUp(decimal X, double Factor = 1)
 	{
-		double Y = 0;
-		Y = (X.ToDbl() * Factor).Fix();
-		// Fix truncates toward zero, and adding Sign(X) only when a fraction remains pushes the
+		decimal Y = 0;
+		Y = Math.Truncate(X * (decimal)Factor);
+		// Truncate goes toward zero, and adding Sign(X) only when a fraction remains pushes the
 		// value away from zero.
-		return ((Y + ((X.ToDbl() * Factor) == Y ? 0 : Math.Sign(X))) / Factor).ToDec();
+		return (Y + ((X * (decimal)Factor) == Y ? 0 : Math.Sign(X))) / (decimal)Factor;
 	}
 }
 }

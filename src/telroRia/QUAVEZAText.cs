@@ -305,9 +305,9 @@ namespace telroRia
                 bool NumErr = false;
                 if (eVSMCalc.IsNumericUS_bln(Val, ref NumErr))
                 {
-                    // Numeric text is converted with ToInt, and only 0 maps to false. For example,
-                    // "2" gives true.
-                    if ((Val).ToInt() == 0) { return false; }
+                    // Numeric text is converted as a number, and only 0 maps to false. For example,
+                    // "2" and "0.5" give true.
+                    if (eVSMCalc.UserStrValue(Val) == 0) { return false; }
                     else { return true; }
                 }
                 else
@@ -521,7 +521,7 @@ namespace telroRia
                 // value is more than 1% of NumVal away from it, for at most 8 passes. For example,
                 // with OldStr "100" and NumVal 0.333, "0" is 100% off, so it retries with "0.0",
                 // then "0.33", which is within 1%.
-                if (!((idx < 8 && Math.Abs(eVSMCalc.UserStrValue(NumStr) - NumVal) > 0.01 * NumVal) & PreservePrecision)) break; // End While;
+                if (!((idx < 8 && Math.Abs(eVSMCalc.UserStrValue(NumStr) - NumVal) > 0.01 * Math.Abs(NumVal)) & PreservePrecision)) break; // End While;
                 digits_after_decimal += 1;
                 idx += 1;
             }
@@ -549,8 +549,8 @@ namespace telroRia
             if (Col.Count == 0) return Err;
             string[] TStr = null;
             
-            // The array has Count+1 slots and filling starts at index 1. Slot 0 and any slots left
-            // unused by object elements join as empty strings, so the result starts with Delim.
+            // The array has Count+1 slots and filling starts at index 1. Only the filled slots,
+            // 1 to cnt, are joined.
             TStr = new string[(Col.Count) + 1];
             int cnt = 0;
             foreach (var Elm in Col)
@@ -562,7 +562,7 @@ namespace telroRia
                     TStr[cnt] = SystemExtensions.ToStr(Elm);
                 }
             }
-            Str = string.Join(Delim, TStr);
+            Str = string.Join(Delim, TStr, 1, cnt);
             return Err;
         }
 
@@ -627,7 +627,7 @@ namespace telroRia
                         bool NumErr = false;
                         bool NumericTest = eVSMCalc.IsNumericUS_bln(LHS, ref NumErr);
                         if (NumericTest)
-                            Result = Math.Abs(ExpectVal - TestVal) <= Tol * (SystemExtensions.ToDbl(QUAVEZAMath.Max(TestVal, ExpectVal)));
+                            Result = Math.Abs(ExpectVal - TestVal) <= Tol * Math.Abs(SystemExtensions.ToDbl(QUAVEZAMath.Max(TestVal, ExpectVal)));
                         else
                             // string match on non-numeric values
                             Result = RHS.LikeInsensitive(LHS);
@@ -636,31 +636,31 @@ namespace telroRia
 
                 case "<>":
                     {
-                        Result = !(Math.Abs(ExpectVal - TestVal) < Tol * (SystemExtensions.ToDbl(QUAVEZAMath.Max(TestVal, ExpectVal))));
+                        Result = !(Math.Abs(ExpectVal - TestVal) <= Tol * Math.Abs(SystemExtensions.ToDbl(QUAVEZAMath.Max(TestVal, ExpectVal))));
                         break;
                     }
 
                 case ">":
                     {
-                        Result = TestVal - ExpectVal > Tol * (SystemExtensions.ToDbl(QUAVEZAMath.Max(TestVal, ExpectVal)));
+                        Result = TestVal - ExpectVal > Tol * Math.Abs(SystemExtensions.ToDbl(QUAVEZAMath.Max(TestVal, ExpectVal)));
                         break;
                     }
 
                 case "<":
                     {
-                        Result = ExpectVal - TestVal > Tol * (SystemExtensions.ToDbl(QUAVEZAMath.Max(TestVal, ExpectVal)));
+                        Result = ExpectVal - TestVal > Tol * Math.Abs(SystemExtensions.ToDbl(QUAVEZAMath.Max(TestVal, ExpectVal)));
                         break;
                     }
 
                 case ">=":
                     {
-                        Result = TestVal - ExpectVal >= Tol * (SystemExtensions.ToDbl(QUAVEZAMath.Max(TestVal, ExpectVal)));
+                        Result = TestVal - ExpectVal >= -Tol * Math.Abs(SystemExtensions.ToDbl(QUAVEZAMath.Max(TestVal, ExpectVal)));
                         break;
                     }
 
                 case "<=":
                     {
-                        Result = ExpectVal - TestVal >= Tol * (SystemExtensions.ToDbl(QUAVEZAMath.Max(TestVal, ExpectVal)));
+                        Result = ExpectVal - TestVal >= -Tol * Math.Abs(SystemExtensions.ToDbl(QUAVEZAMath.Max(TestVal, ExpectVal)));
                         break;
                     }
             }

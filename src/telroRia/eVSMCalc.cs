@@ -51,8 +51,11 @@ namespace telroRia
                     return true;
             }
             // TryParse uses the current culture, and the parsed value is thrown away; only the
-            // yes/no answer matters here.
-            return double.TryParse(NUM, out result);
+            // yes/no answer matters here. Text that reads as a date counts too, with IsDate set.
+            if (double.TryParse(NUM, out result))
+                return true;
+            IsDate = DateTime.TryParse(NUM, out _);
+            return IsDate;
         }
 
         public static string ClearString_str(string Str)
@@ -91,8 +94,9 @@ namespace telroRia
             int lower = ToFind.GetLowerBound(0);
             int upper = ToFind.GetUpperBound(0);
             // Characters are compared one by one, ignoring case; only the first character of
-            // ReplaceWith is used.
-            for (i = 1; i <= j; i++)
+            // ReplaceWith is used. The walk runs from the end, so a removal leaves the positions
+            // still to be checked unchanged.
+            for (i = j; i >= 1; i--)
             {
                 tStr = Strings.Mid(Str, i, 1);
                 for (v = lower; v <= upper; v++)

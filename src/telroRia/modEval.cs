@@ -46,7 +46,7 @@ namespace telroRia
 					bool isNumChar = true;
 					// Digits, space and "." are part of the number; a sign counts only before any
 					// other character.
-					if (c[0] < 48 || c[0] > 58)
+					if (c[0] < 48 || c[0] > 57)
 					{
 						if (!(SystemExtensions.LCase(c) == SystemExtensions.LCase(" ")) && !(SystemExtensions.LCase(c) == SystemExtensions.LCase(".")))
 						{
