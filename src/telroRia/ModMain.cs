@@ -165,7 +165,7 @@ namespace telroRia
                 string solvedPath = "";
                 // The pair is "name.xml" and "name_SOLVED.xml"; an input without that partner is
                 // skipped silently.
-                solvedPath = SystemExtensions.ReplaceStr(cFile.Path, ".xml", "_SOLVED.xml", 1, -1, StringComparison.CurrentCulture);
+                solvedPath = SystemExtensions.ReplaceStr(cFile.Path, ".xml", "_SOLVED.xml", 1, -1, StringComparison.CurrentCultureIgnoreCase);
                 if (fso.FileExists(solvedPath))
                     CompareXMLFiles(cFile.Path, solvedPath, folderResults);
             }
@@ -482,6 +482,8 @@ namespace telroRia
         {
             //File is not locked if it does not exist
             bool FileLocked_bln = false;
+            if (!System.IO.File.Exists(strFileName))
+                return FileLocked_bln;
             // Errors inside are recorded rather than thrown; a failed exclusive open is read as
             // locked.
             ResumeNext(() =>

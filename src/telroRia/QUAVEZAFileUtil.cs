@@ -106,13 +106,13 @@ namespace telroRia
                 strChr = MigrationSupport.FileSystem.InputString(FilNum, 1);
                 // After a CR, the next character is read so a following LF ends the line. A CR
                 // that is not followed by LF drops that CR and keeps the next character. A CR at
-                // end of file leaves an empty read.
+                // end of file leaves an empty read, which ends the line.
                 if (strChr[0] == '\r')
                 {
                     strChr = MigrationSupport.FileSystem.InputString(FilNum, 1);
                 }
 
-                if (strChr[0] == '\n')
+                if (strChr == "" || strChr[0] == '\n')
                 {
                     break;
                 }

@@ -98,9 +98,11 @@ namespace telroRia
 		public static bool GetKeyedCollectionFromXML(DOMDocument XMLDoc, ref Collection ColObj)
 		{
 			ColObj = new Collection();
-			foreach (IXMLDOMElement childNode in XMLDoc.childNodes)
+			// Only elements are read; a declaration, comment or processing instruction is passed over.
+			foreach (IXMLDOMNode childNode in XMLDoc.childNodes)
 			{
-				XMLNodeToCol(childNode, ref ColObj);
+				if (childNode is IXMLDOMElement childElement)
+					XMLNodeToCol(childElement, ref ColObj);
 			}
 
 			return false;
@@ -132,8 +134,11 @@ namespace telroRia
 			Collection KeyedCol = null;
 			KeyedCol = new Collection();
 			string Tester;
-			foreach (IXMLDOMElement ChildNode in FromNode.childNodes)
+			foreach (IXMLDOMNode ChildItem in FromNode.childNodes)
 			{
+				// A comment or processing instruction among the elements is passed over.
+				if (!(ChildItem is IXMLDOMElement ChildNode))
+					continue;
 				bool IsText = false;
 				IsText = false;
 				// An element whose only child is a text node is treated as a value, not as a
@@ -308,7 +313,7 @@ namespace telroRia
 				//Normally this will be the last extraction from queries at the bottom of the result hierarchy
 			}
 			// Slots run from 1 to Keys.Count, because i is increased before each write, so slot 0
-			// stays empty. After the loop the array is cut down to the slots actually used.
+			// stays empty. After the loop the array is cut down, and slots 1 to i are joined.
 			string[] SubElmArray = new string[Keys.Count + 1];
 			int i;
 			i = 0;
@@ -325,10 +330,10 @@ namespace telroRia
 				}
 				if (!NotIgnore)
 				{
-					if (!SystemExtensions.LikeInsensitive((string)(Col[SystemExtensions.ToInt(key)].GetType().Name), "collection"))
+					if (!SystemExtensions.LikeInsensitive((string)(Col[SystemExtensions.ToStr(key)].GetType().Name), "collection"))
 					{
 						i++;
-						CurrentStr = QUAVEZAText.CStrSS(Col[SystemExtensions.ToInt(key)]);
+						CurrentStr = QUAVEZAText.CStrSS(Col[SystemExtensions.ToStr(key)]);
 						if (ClearColons)
 						{
 							CurrentStr = SystemExtensions.ReplaceStr(CurrentStr, ":", "", 1, -1, System.StringComparison.CurrentCulture);
@@ -343,7 +348,7 @@ namespace telroRia
 						else
 						{
 							//standard JSON needs double quotes to be parsable by JSON.parse
-							SubElmArray[i] = SystemExtensions.Char(34) + SystemExtensions.ToStr(key) + SystemExtensions.Char(34) + ":" + SystemExtensions.Char(34) + SystemExtensions.ReplaceStr(CurrentStr, SystemExtensions.Char(34), "\\\\" + SystemExtensions.Char(34), 1, -1, System.StringComparison.CurrentCulture) + SystemExtensions.Char(34);
+							SubElmArray[i] = SystemExtensions.Char(34) + SystemExtensions.ToStr(key) + SystemExtensions.Char(34) + ":" + SystemExtensions.Char(34) + SystemExtensions.ReplaceStr(CurrentStr, SystemExtensions.Char(34), "\\" + SystemExtensions.Char(34), 1, -1, System.StringComparison.CurrentCulture) + SystemExtensions.Char(34);
 						}
 					}
 					else if (IncludeSubCollections && !SystemExtensions.LikeInsensitive(SystemExtensions.ToStr(key), "keys"))
@@ -351,7 +356,7 @@ namespace telroRia
 						// A sub collection is written as an escaped string inside quotes. Its
 						// braces become brace tokens, so the outer text holds no bare braces at
 						// this level.
-						eVSMNVUHideShow.SerializeCollectionWithKeys((Collection)Col[SystemExtensions.ToInt(key)], ref CurrentStr, true, false, false, IgnoreKeys);
+						eVSMNVUHideShow.SerializeCollectionWithKeys((Collection)Col[SystemExtensions.ToStr(key)], ref CurrentStr, true, false, false, IgnoreKeys);
 						EscapeStringForJSON(ref CurrentStr);
 						//ensure json validity with &s and such
 
@@ -371,7 +376,7 @@ namespace telroRia
 				}
 			}
             Array.Resize(ref SubElmArray, i + 1);
-			JSONStr = "{" + string.Join(",", SubElmArray) + "}";
+			JSONStr = "{" + string.Join(",", SubElmArray, 1, i) + "}";
 			Keys = null;
 
 			return SerializeCollectionWithKeys;
@@ -458,14 +463,13 @@ namespace telroRia
 				eVSMNVUHideShow.UnescapeStringFromJSON(ref WorkingStr);
 				Curr = SystemExtensions.ToStr(Args);
 				string[] KeyedItem;
-				// Each part must contain a colon, because KeyedItem[1] is read without a check.
-				// Only the text before the first colon and between the first and second colons is
-				// used.
+				// A part without a colon gets an empty value. Only the text before the first colon
+				// and between the first and second colons is used.
 				KeyedItem = SystemExtensions.Split(WorkingStr, ":"); //JSON as a legible XML nodes equivalent so: name:{properite}
 				string KeyedItemName;
 				string KeyedItemVal;
 				KeyedItemName = KeyedItem[0];
-				KeyedItemVal = KeyedItem[1];
+				KeyedItemVal = KeyedItem.Length > 1 ? KeyedItem[1] : "";
 				//JSON string structure in this code help us use AddKeyedProperty to structure the collection "key" is the property
 				//that is passed in the json, and the values is the value that is assigned.
 				if (SystemExtensions.LikeInsensitive(SystemExtensions.ReplaceStr(WorkingStr, SystemExtensions.Char(34), "'", 1, -1, System.StringComparison.CurrentCulture), "*:{*'*"))
@@ -633,6 +637,7 @@ namespace telroRia
 				if (CurrByte == 38 && i <= ui - 3)
 				{
 					//Value = "&"
+					int qAtAmp = q;
 					int i97;
 					int i98;
 					int i71;
@@ -681,9 +686,9 @@ namespace telroRia
 								// still in escaped form.
 								if (LeaveDistributionEncoded)
 								{
-									if (i > 14)
+									if (i > 12)
 									{
-										if (SystemExtensions.LikeInsensitive(Microsoft.VisualBasic.Strings.Mid(JSONStr, i - 13, 13), "distribution:"))
+										if (SystemExtensions.LikeInsensitive(Microsoft.VisualBasic.Strings.Mid(JSONStr, i - 12, 13), "distribution:"))
 										{
 											SearchWindow = false;
 											SkipDistribution = true;
@@ -757,6 +762,12 @@ namespace telroRia
 								Tested = true;
 							}
 						}
+					}
+					// An '&' that starts no known token is kept as it is.
+					if (q == qAtAmp)
+					{
+						Output[q] = CurrByte;
+						q = q + 1;
 					}
 				}
 				else

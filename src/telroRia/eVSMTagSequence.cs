@@ -37,14 +37,12 @@ namespace telroRia
                 foreach (clsSimpleNode NodeLoop in GraphObj.Nodes)
                 {
                     node = NodeLoop;
-                    // Every node visited here gets an empty keyed "PathNumbers" collection, which
-                    // the path loops below index without a check. The loop stops at the first node
-                    // with "eshape", so nodes after it in GraphObj.Nodes never get one here.
+                    // Every node gets an empty keyed "PathNumbers" collection, which the path loops
+                    // below index without a check. One node with "eshape" sets UsesExprEngine.
                     eVSMNVUHideShow.AddKeyedProperty(node.Properties, new Collection(), "PathNumbers", true, false);
                     if (QUAVEZACollections.ItemExist_bln(node.Properties, "eshape"))
                     {
                         UsesExprEngine = true;
-                        break;
                     }
                 }
                 QUAVEZACustomProperty.SetCallPhase("Populate discrete paths from start nodes", bSetVisio: true);
@@ -357,12 +355,13 @@ namespace telroRia
 
         public static bool AddItemToCollection(this Collection nC, object Item, string Key, bool BreakOnDuplicate = false, bool AddAndIgnoreErrors = false)
         {
-            // With AddAndIgnoreErrors set, a duplicate key is left to the Add call itself.
-            // Otherwise, unless BreakOnDuplicate is set, the existing item is replaced, so the
-            // last value for a key wins.
+            // With AddAndIgnoreErrors set, an item whose key is already there is not added, so the
+            // first value for a key wins. Otherwise, unless BreakOnDuplicate is set, the existing
+            // item is replaced, so the last value for a key wins.
             if (AddAndIgnoreErrors)
             {
-                nC.Add(Item, Key);
+                if (!nC.Exists_bln(Key))
+                    nC.Add(Item, Key);
             }
             else
             {

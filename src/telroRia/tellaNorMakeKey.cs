@@ -143,7 +143,7 @@ namespace telroRia
                     // value stays an empty string.
                     if (QUAVEZACollections.ItemExist_bln((Microsoft.VisualBasic.Collection)((dynamic)TObj).Properties, Prop))
                     {
-                        ConvertTextVal_str = ((object)((dynamic)TObj).Properties(Prop)).ToStr();
+                        ConvertTextVal_str = ((object)((dynamic)TObj).Properties[Prop]).ToStr();
                     }
                     else
                     {
@@ -151,7 +151,7 @@ namespace telroRia
                         {
                             if (FallbackIsInPropertiesCol)
                             {
-                                ConvertTextVal_str = ((object)((dynamic)TObj).Properties(FallbackProp)).ToStr();
+                                ConvertTextVal_str = ((object)((dynamic)TObj).Properties[FallbackProp]).ToStr();
                             }
                             else
                             {
@@ -236,7 +236,7 @@ namespace telroRia
                 }
                 else
                 {
-                    TObj = PosCol[SortedKey.ToInt()];
+                    TObj = PosCol[SortedKey.ToStr()];
                     if (TObj is Microsoft.VisualBasic.Collection)
                     {
                         Key = ((Microsoft.VisualBasic.Collection)TObj)[KeyByProp].ToStr();
@@ -348,11 +348,11 @@ namespace telroRia
             {
                 if (KeyByValue)
                 {
-                    OutCol.Add(InCol[PosCol[P.ToInt()].ToInt()], InCol[PosCol[P.ToInt()].ToInt()].ToStr());
+                    OutCol.Add(InCol[PosCol[P.ToStr()].ToInt()], InCol[PosCol[P.ToStr()].ToInt()].ToStr());
                 }
                 else
                 {
-                    OutCol.Add(InCol[PosCol[P.ToInt()].ToInt()]);
+                    OutCol.Add(InCol[PosCol[P.ToStr()].ToInt()]);
                 }
             }
             SortNumericCollection_col = OutCol;

@@ -107,12 +107,12 @@ namespace telroRia
                 // demand get a summary entry.
                 if (QUAVEZACollections.ItemExist_bln((Collection)ProductData["groups"], (string)currentSetCenterTag.Properties["group-id"]))
                     {
-                    cProducts = (Collection)((Collection)ProductData["groups"])[Conversions.ToInteger(currentSetCenterTag.Properties["group-id"])];
+                    cProducts = (Collection)((Collection)ProductData["groups"])[Conversions.ToString(currentSetCenterTag.Properties["group-id"])];
                     object objProductID = null;
                     foreach (object objProductID_lv_iterator in (Collection)cProducts["productids"])
                         {
                         objProductID = objProductID_lv_iterator;
-                        cDemand = (Collection)((Collection)ProductData["products"])[Conversions.ToInteger(objProductID)];
+                        cDemand = (Collection)((Collection)ProductData["products"])[Conversions.ToString(objProductID)];
                         if (QUAVEZACollections.ItemExist_bln(cProdDemands, (string)objProductID))
                             {
                             double total = 0.0;
@@ -299,7 +299,8 @@ namespace telroRia
             }              
             QUAVEZACollections.AddItemToCollection((Collection)setObj["productids"], (string)product["id"], (string)product["id"], false, false);
             Collection cProductList = (Collection)setObj["removed-products"];
-            cProductList.Remove((string)product["id"]);
+            if (QUAVEZACollections.ItemExist_bln(cProductList, (string)product["id"]))
+                cProductList.Remove((string)product["id"]);
             eVSMNVUHideShow.AddKeyedProperty(product, setObj["id"], "main set", true, false);
             return true;
         }

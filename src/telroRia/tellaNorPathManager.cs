@@ -29,13 +29,12 @@ namespace telroRia
             }
             value = 0;
             s = "";
-            // Slot 0 is never written, so the joined text starts with a comma; the trailing-comma
-            // loop does not strip it.
+            // Filling starts at slot 0. The slots left unused at the end join as commas, which
+            // are stripped below.
             array = new string[Paths.Count + 1];
             UBound = 0;
             UBound = Paths.Count;
             j = 0;
-            j = 1;
             i = 0;
             c = null;
             p = "";
@@ -124,7 +123,7 @@ namespace telroRia
             // Removal runs from the highest recorded index down so the earlier indexes stay valid.
             while (i >= 1)
             {
-                Paths.Remove(n[i].ToStr());
+                Paths.Remove(n[i].ToInt());
                 i += -1;
             }
             PathsRange = string.Join(",", array);

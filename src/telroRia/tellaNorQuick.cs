@@ -16,26 +16,30 @@ namespace telroRia
         {
             bool triggeredWarning = false;
             bool prevEvAllowSolveExportValue = false;
-            // The global trace flag is saved and set here, then put back after the solve so this
-            // call does not change later solves. An exception thrown before that point leaves it
-            // changed.
+            // The global trace flag is saved and set here, then put back after the solve, even
+            // one that throws, so this call does not change later solves.
             prevEvAllowSolveExportValue = eVSMCalc.gFullSolveTrace;
             eVSMCalc.gFullSolveTrace = exportSolveTrace;
             DOMDocument mapXML = new DOMDocument();
             clseMap MapObj = null;
 
-            if (mapXML.load(XMLFile) == true)
+            try
             {
-                Collection obj = new Collection();
-                eVSMNVUHideShow.GetKeyedCollectionFromXML(mapXML, ref obj);
-                DOMDocument SolvedMapXML = null;
-                ISolveMapFromXML(obj, ref SolvedMapXML, ref MapObj);
-                SolvedMapXML.save(SolvedMapXMLPath);
-                if (exportSolveTrace)
-                    tellaNorNameUnitEqns.DumpFullSolveTrace(MapObj, QUAVEZAFileUtil.GetFileFolder_str(SolvedMapXMLPath) + QUAVEZAFileUtil.GetFileNameOnly_str(SolvedMapXMLPath, false) + "-trace.txt", false);
+                if (mapXML.load(XMLFile) == true)
+                {
+                    Collection obj = new Collection();
+                    eVSMNVUHideShow.GetKeyedCollectionFromXML(mapXML, ref obj);
+                    DOMDocument SolvedMapXML = null;
+                    ISolveMapFromXML(obj, ref SolvedMapXML, ref MapObj);
+                    SolvedMapXML.save(SolvedMapXMLPath);
+                    if (exportSolveTrace)
+                        tellaNorNameUnitEqns.DumpFullSolveTrace(MapObj, QUAVEZAFileUtil.GetFileFolder_str(SolvedMapXMLPath) + QUAVEZAFileUtil.GetFileNameOnly_str(SolvedMapXMLPath, false) + "-trace.txt", false);
+                }
             }
-
-            eVSMCalc.gFullSolveTrace = prevEvAllowSolveExportValue;
+            finally
+            {
+                eVSMCalc.gFullSolveTrace = prevEvAllowSolveExportValue;
+            }
 
             QUAVEZAWindowUtils.CallDeallocate(MapObj);
             return triggeredWarning;
@@ -456,8 +460,7 @@ namespace telroRia
                             TempMapTag.DownstreamTags.AddItemToCollection(tag2, tag2.TagText);
                             // The arrow row between two tags is keyed "up_down", so an input that
                             // lists the same link from both ends (downstream on one tag, upstream
-                            // on the other) is meant to reuse one arrow. The lookup is in
-                            // CreateMap, but new arrows are added only to Map.Tags.
+                            // on the other) reuses one arrow: new arrows go into CreateMap too.
                             if (CreateMap.ItemExist_bln(TempMapTag.TagText + "_" + tag2.TagText) == false)
                             {
                                 fake = new clseTag();
@@ -466,6 +469,7 @@ namespace telroRia
                                 fake.TagText = TempMapTag.TagText + "_" + tag2.TagText;
                                 fake.Parent = Map;
                                 QUAVEZACollections.AddItemToCollection(Map.Tags, fake, fake.TagText);
+                                QUAVEZACollections.AddItemToCollection(CreateMap, fake, fake.TagText);
                             }
                             else
                             {
@@ -493,6 +497,7 @@ namespace telroRia
                                 fake.IsCalcArrow = true;
                                 fake.TagText = tag2.TagText + "_" + TempMapTag.TagText;
                                 QUAVEZACollections.AddItemToCollection(Map.Tags, fake, fake.TagText);
+                                QUAVEZACollections.AddItemToCollection(CreateMap, fake, fake.TagText);
                                 fake.IsCalcArrow = true;
                                 fake.IsTagSeqArrow = true;
                                 fake.Parent = Map;
@@ -527,6 +532,7 @@ namespace telroRia
                                 fake.IsPipeArrow = true;
                                 fake.TagText = TempMapTag.TagText + "_" + tag2.TagText;
                                 QUAVEZACollections.AddItemToCollection(Map.Tags, fake, fake.TagText);
+                                QUAVEZACollections.AddItemToCollection(CreateMap, fake, fake.TagText);
                                 fake.Parent = Map;
 
                             }
@@ -557,6 +563,7 @@ namespace telroRia
                                 fake.IsPipeArrow = true;
                                 fake.TagText = tag2.TagText + "_" + TempMapTag.TagText;
                                 QUAVEZACollections.AddItemToCollection(Map.Tags, fake, fake.TagText);
+                                QUAVEZACollections.AddItemToCollection(CreateMap, fake, fake.TagText);
                                 fake.Parent = Map;
                             }
                             else
@@ -590,6 +597,9 @@ namespace telroRia
             }
 
             Collection currEdge = null;
+            // No unit-edges element, or an empty one (read as a string), gives no edges.
+            if (XMLCol.ItemExist_bln("unit-edges") == false || XMLCol["unit-edges"].IsObject() == false)
+                eVSMNVUHideShow.AddKeyedProperty(XMLCol, new Collection(), "unit-edges");
             QUAVEZACollections.RemoveItemFromCollection((Collection)XMLCol["unit-edges"], "keys");
             QUAVEZACollections.RemoveItemFromCollection((Collection)XMLCol["unit-edges"], "id");
             foreach (object edge in (Collection)XMLCol["unit-edges"])

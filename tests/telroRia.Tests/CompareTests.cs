@@ -59,8 +59,10 @@ namespace telroRia.Tests
             SolvedSample(folder);
             tellaNorQuick.ISolveMapFromXMLFile(Path.Combine(folder, "mp.xml"), Path.Combine(folder, "mp_SOLVED.xml"));
             File.Copy(Path.Combine(folder, "sample.xml"), Path.Combine(folder, "lone.xml"));
+            File.Copy(Path.Combine(folder, "sample.xml"), Path.Combine(folder, "UP.XML"));
+            File.Copy(Path.Combine(folder, "sample_SOLVED.xml"), Path.Combine(folder, "UP_SOLVED.xml"));
             Directory.CreateDirectory(Path.Combine(folder, "maps"));
-            foreach (string name in new[] { "sample.xml", "sample_SOLVED.xml", "mp.xml", "mp_SOLVED.xml", "lone.xml" })
+            foreach (string name in new[] { "sample.xml", "sample_SOLVED.xml", "mp.xml", "mp_SOLVED.xml", "lone.xml", "UP.XML", "UP_SOLVED.xml" })
                 File.Move(Path.Combine(folder, name), Path.Combine(folder, "maps", name));
 
             Assert.Equal(0, Run(folder, "-folder maps -r report.txt", out string output));
@@ -71,6 +73,7 @@ namespace telroRia.Tests
             Assert.Contains("Tag A1 Total values do not match for product P1:0 / 6", report);
             Assert.Contains("maps/sample.xml parsed successfully", report);
             Assert.Contains("Tag D1 values do not match:  / 21", report);
+            Assert.Contains("maps/UP_SOLVED.xml parsed successfully", report);
             Assert.DoesNotContain("lone", report);
         }
 

@@ -1,4 +1,6 @@
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Xunit;
 using static telroRia.Tests.TestMaps;
@@ -68,6 +70,28 @@ namespace telroRia.Tests
             Assert.Equal("6", Value(solved, "A1", "Total", "P1"));
             Assert.Equal("10", Value(solved, "A1", "Total", "P2"));
             Assert.Equal("30", Value(solved, "B1", "SumAll"));
+
+            File.WriteAllText(Path.Combine(folder, "noedges.xml"), Regex.Replace(File.ReadAllText(Path.Combine(folder, "mp.xml")), "<unit-edges>.*?</unit-edges>", ""));
+            tellaNorQuick.ISolveMapFromXMLFile(Path.Combine(folder, "noedges.xml"), Path.Combine(folder, "noedges_SOLVED.xml"));
+            Assert.Equal("10", Value(XDocument.Load(Path.Combine(folder, "noedges_SOLVED.xml")), "A1", "Total", "P2"));
+        }
+
+        [Fact]
+        public void DeclarationCommentsAndPathRangesAreRead()
+        {
+            string folder = NewFolder("sample.xml");
+            string map = File.ReadAllText(Path.Combine(folder, "sample.xml")).Replace("<tags>", "<tags><!-- tags -->");
+            map = new Regex("<paths></paths>").Replace(map, "<paths>1:3,5</paths>", 1);
+            map = new Regex("<paths></paths>").Replace(map, "<paths>x,5</paths>", 1);
+            File.WriteAllText(Path.Combine(folder, "decl.xml"), "<?xml version=\"1.0\"?>\n<!-- map -->\n" + map);
+
+            Assert.Equal(0, Run(folder, "-f decl.xml -o decl_SOLVED.xml", out string output));
+
+            XDocument solved = XDocument.Load(Path.Combine(folder, "decl_SOLVED.xml"));
+            Assert.Equal("6", Value(solved, "A1", "Total"));
+            XElement[] tags = solved.Descendants("tag-obj").ToArray();
+            Assert.Equal("1:3,5", (string)tags[0].Element("paths"));
+            Assert.Equal("5", (string)tags[1].Element("paths"));
         }
 
         [Fact]
