@@ -287,7 +287,7 @@ namespace telroRia
 					ii = (float) (Math.Round(Uniform_dbl(1, ListItems.Count), 0));
 				}
 				
-				object Value = null;
+				object Value = ListItems[ii.ToInt()];
 				Collection col = new Collection();
 				if (MigrationSupport.Utils.IsNumeric(Value)) {
 					if (RandVal < 0) {
@@ -356,8 +356,8 @@ namespace telroRia
 			} else {
 				p = Rand.Rnd();
 			}
-			// The result is -Lambda * ln(1 - p). With Lambda 2 and p 0.5, this gives about 1.386.
-			return (-1 * Lambda * Math.Log(1 - p));
+			// The result is -ln(1 - p) / Lambda. With Lambda 2 and p 0.5, this gives about 0.347.
+			return (-1 * Math.Log(1 - p) / Lambda);
 		}
 		
 		private double Triangular_dbl(double Min, double Max, double Mode, double RandVal = -1)

@@ -271,8 +271,9 @@ public class clseMap : IDisposable {
 			//Unwind Named Nodes, and do first pass of calculations
 			currTime = Declares_64bit.GetTickCount();
 			
-			// The first solve unwinds named nodes. A failure here ends the mix solve.
-			if (!ApplyManagedEquations(ref bMatrixManager, ref matrixManagerNVU)) {
+			// The first solve unwinds named nodes. A failure here ends the mix solve, except a
+			// circular reference, which is reported below.
+			if (!ApplyManagedEquations(ref bMatrixManager, ref matrixManagerNVU) && !bMatrixManager) {
 				return false;
 			} 
 			System.Diagnostics.Debug.WriteLine("First Solve - " + (Declares_64bit.GetTickCount() - currTime).ToStr());
@@ -351,9 +352,9 @@ public class clseMap : IDisposable {
 						}
 					
 						// When this map has a parent page, only products whose main set has a
-						// "child-set-center" are solved.
-						if (ParentPage != null) {
-							if (!QUAVEZACollections.ItemExist_bln((Collection) ((Collection) ProductData["groups"])[ActiveProduct["main set"].ToInt()], "child-set-center")) {
+						// "child-set-center" are solved. A blank main set is left to the check below.
+						if (ParentPage != null && ActiveProduct["main set"].ToStr() != "") {
+							if (!QUAVEZACollections.ItemExist_bln((Collection) ((Collection) ProductData["groups"])[ActiveProduct["main set"].ToStr()], "child-set-center")) {
 								includeHere = false;
 							}
 						}
@@ -931,7 +932,9 @@ public class clseMap : IDisposable {
 
 		foreach (clseTag _tempForObj4 in Tags) {
 			cr = _tempForObj4;
-			if (cr.DataTargets.Count > 0) {
+			// Data targets are resolved against the pages in PageScope, so without one there is
+			// nothing to link, as for the NVUs below.
+			if (cr.DataTargets.Count > 0 && PageScope != null) {
 				cellSrcConn = new Collection();
 				GetCenterDataSources(cellSrcConn, PageScope, cr.DataTargets);		
 				foreach (clseNVU cv in cr.Data) {
@@ -1071,6 +1074,7 @@ public class clseMap : IDisposable {
 					found = false;
 					foreach (Collection _tempForObj4 in DataSourceIDs) {
 						sourceID = _tempForObj4;
+						found = false;
 						// An ID containing * or # is matched as a pattern against each data
 						// source. Any other ID must match a DataSources key exactly.
 						if (sourceID["id"].ToStr().InStr("*", 1, StringComparison.CurrentCultureIgnoreCase) > 0 || sourceID["id"].ToStr().InStr("#", 1, StringComparison.CurrentCultureIgnoreCase) > 0) {
@@ -1198,12 +1202,12 @@ public class clseMap : IDisposable {
 	        bool eLE;    
 	        eLE = false;
 	        if (!eLE) {
-				if (!Calculate(ExcelSheetName, eLE)) {
+				if (!Calculate(ExcelSheetName, ref eLE)) {
 		            if (!IdentifiedLongChain)
 		            {
 		                break;
 		            }
-		            Calculate(ExcelSheetName, eLE);
+		            Calculate(ExcelSheetName, ref eLE);
 		        }
 	        }
 	        if (!eLE) {
@@ -1234,13 +1238,11 @@ public class clseMap : IDisposable {
 		
 		SampleNVUs(true);
 		FillSystemVars();
-		Calculate("", false);
+		bool exitedDueToLoop = false;
+		Calculate("", ref exitedDueToLoop);
 		foreach (clseName name in Names) {
 			if (name.Equation != null) {
 				foreach (clseNVU nvu in name.NVUs) {
-					if (nvu.ID(false) == "A0100.WACTQ Component") {
-            			System.Diagnostics.Debugger.Break();
-					}
 					if (nvu.Parent.DoesProductGoThroughCenter_bln(ActiveProduct["id"].ToStr())) {
 						if (nvu.IsMultiProductCalc_bln(false)) {
 							// A percentage without a denominator unit is stored times 100. For
@@ -1306,7 +1308,7 @@ public class clseMap : IDisposable {
 		return true;
 	}
 
-	private bool Calculate(string ExcelSheetName = "", bool ExitedDueToLoop = false)
+	private bool Calculate(string ExcelSheetName, ref bool ExitedDueToLoop)
 	{
 		ExitedDueToLoop = false;
 
@@ -1358,9 +1360,6 @@ public class clseMap : IDisposable {
 			if (stopped)
 				break;
 
-			if (LongCalculationChain != null) 
-				System.Diagnostics.Debugger.Break();
-
 			QUAVEZAWindowUtils.PlusPlus(ref numLoops);
 
 			// The count is rebuilt from scratch each pass, so it reflects every NVU currently
@@ -1401,7 +1400,8 @@ public class clseMap : IDisposable {
 			oldNumNVUsSolved = numNVUsSolved;
 		}
 
-		return true;
+		// False tells the caller that the solve stalled.
+		return !ExitedDueToLoop;
 	}
 
 	public bool ShouldStop_bln()
@@ -1760,7 +1760,7 @@ public class clseMap : IDisposable {
 					{
 						// Per product, demand is the "demand-sum" built by ApplyMixDemandMerge. A
 						// component with zero demand is switched off.
-						demand = ((Collection)productDemands[merged["id"].ToInt()])["demand-sum"].ToDbl();
+						demand = ((Collection)productDemands[merged["id"].ToStr()])["demand-sum"].ToDbl();
 						if (demand == 0d)
 						{
 							eVSMNVUHideShow.AddKeyedProperty(merged, true, "off", true, false);
@@ -1821,6 +1821,7 @@ public class clseMap : IDisposable {
 								double minValue = 0d;
 								bool foundMin = false;
 								double valueSum = 0d;
+								int valueCount = 0;
 								string calcDescription = "";
 								string valuesDescription = "";
 								string demandsDescription = "";
@@ -1839,14 +1840,14 @@ public class clseMap : IDisposable {
 									bool valueIsDefault = false;
 									nvu.GetValueForProduct(merged["id"].ToStr(), ref productValue, ref valueFound, true, string.Empty, ref valueUnit, ref valueDUnit, true, ref valueIsDefault);
 									QUAVEZACollections.AddItemToCollection(productValues, productValue, merged["id"].ToStr());
-									QUAVEZACollections.AddItemToCollection(productDemandValues, ((Collection)productDemands[merged["id"].ToInt()])["demand-sum"], merged["id"].ToStr());
-									demand = ((Collection)productDemands[merged["id"].ToInt()])["demand-sum"].ToDbl();
+									QUAVEZACollections.AddItemToCollection(productDemandValues, ((Collection)productDemands[merged["id"].ToStr()])["demand-sum"], merged["id"].ToStr());
+									demand = ((Collection)productDemands[merged["id"].ToStr()])["demand-sum"].ToDbl();
 									demandTotal += demand;
 									// Only components with positive demand feed max, min, sum and
 									// the value and demand descriptions.
 									if (demand > 0d)
 									{
-										demandsDescription = demandsDescription + (demandsDescription != "" ? "," : "") + merged["id"].ToStr() + "=" + ((Collection)productDemands[merged["id"].ToInt()])["demand-sum"].ToStr();
+										demandsDescription = demandsDescription + (demandsDescription != "" ? "," : "") + merged["id"].ToStr() + "=" + ((Collection)productDemands[merged["id"].ToStr()])["demand-sum"].ToStr();
 										// foundMax and foundMin let the first value seed the
 										// extreme, even when it is negative.
 										if (productValue.ToDbl() > maxValue || !foundMax)
@@ -1863,6 +1864,7 @@ public class clseMap : IDisposable {
 										}
 										valuesDescription = valuesDescription + (valuesDescription != "" ? "," : "") + merged["id"].ToStr() + "=" + productValue.ToStr();
 										valueSum += productValue.ToDbl();
+										valueCount++;
 									}
 								}
 
@@ -1965,10 +1967,10 @@ public class clseMap : IDisposable {
 										calcDescription = "Min - Using Min val (" + minProduct + "=" + minValue.ToStr() + ")";
 										break;
 									case "avg":
-										// This is the plain mean. For example, values 10 and 20
-										// give 15.
-										mergedValue = valueSum / productValues.Count;
-										calcDescription = "Avg - Using SUM(" + valuesDescription + ") / " + productValues.Count.ToString();
+										// This is the plain mean of the components with demand. For
+										// example, values 10 and 20 give 15.
+										mergedValue = valueCount > 0 ? valueSum / valueCount : 0d;
+										calcDescription = "Avg - Using SUM(" + valuesDescription + ") / " + valueCount.ToString();
 										break;
 									case "unit":
 										mergedValue = 1d;

@@ -407,10 +407,10 @@ namespace telroRia
                     string parsedUnit = string.Empty;
                     string parsedDUnit = string.Empty;
                     // With an active product this reads from termNVU, the last term variable
-                    // BuildEquation visited, so it relies on the equation having at least one
-                    // variable term. productValue starts as that term's value and stays so when
-                    // the product has no entry.
-                    termNVU.GetValueForProduct(SystemExtensions.ToStr(model.ActiveProduct["id"]), ref productValue, ref productFound, true, string.Empty, ref parsedUnit, ref parsedDUnit, true, ref usedDefault);
+                    // BuildEquation visited; with none (a merged value was used) nothing is read.
+                    // productValue starts as that term's value and stays so when the product has
+                    // no entry.
+                    termNVU?.GetValueForProduct(SystemExtensions.ToStr(model.ActiveProduct["id"]), ref productValue, ref productFound, true, string.Empty, ref parsedUnit, ref parsedDUnit, true, ref usedDefault);
                     CalculatedValue = termValue;
                 }
 
@@ -611,9 +611,9 @@ namespace telroRia
                     {
                         if (!precedent.Visited)
                         {
-                            // This variable's own Visited flag is cleared while the precedent is
-                            // calculated and set again afterwards.
-                            Visited = false;
+                            // This variable's own Visited flag stays set while the precedent is
+                            // calculated, so a precedent that leads back here finds it visited.
+                            Visited = true;
                             // Long-chain mode only records the uncalculated precedent's ID in
                             // LongCalculationChain and stops; nothing is calculated.
                             if (model.LongSolveChainMode)
@@ -873,7 +873,7 @@ namespace telroRia
                                     string parsedDUnit = string.Empty;
                                     termNVU.GetValueForProduct(lookupProduct, ref value, ref found, true, string.Empty, ref parsedUnit, ref parsedDUnit, true, ref usedDefault);
                                     termValue = SystemExtensions.ToDbl(value);
-                                    AddTrace("Got value for active product: " + SystemExtensions.ToStr(model.ActiveProduct["id"]) + ": " + QUAVEZAText.CStrSS(termValue) + " (default:" + SystemExtensions.ToStr(usedDefault) + ")");
+                                    AddTrace("Got value for active product: " + SystemExtensions.ToStr(model.ActiveProduct?["id"]) + ": " + QUAVEZAText.CStrSS(termValue) + " (default:" + SystemExtensions.ToStr(usedDefault) + ")");
                                 }
                             }
                             else
@@ -1151,7 +1151,7 @@ namespace telroRia
                                 groupNVU.Calculate(ToExcel, SheetName, true, SystemExtensions.ToStr(productId));
                                 if (!groupNVU.Skipped)
                                 {
-                                    if (position > 1)
+                                    if (position - skippedCount > 1)
                                         joined += model.ExcelArgSep;
                                     joined += groupNVU.RenderedEquationForExcel;
                                 }
@@ -1280,10 +1280,9 @@ namespace telroRia
                     targetDUnit = NameObj.DefaultDUnit;
                 }
 
-                // Conversion is skipped when Unit already matches NameObj.ExcelUnit, whichever
-                // target is in use. An unconnected pair adds a critical warning and leaves
-                // RenderedEquationForExcel unset.
-                if (!SystemExtensions.LikeInsensitive(Unit, NameObj.ExcelUnit))
+                // Conversion is skipped when Unit already matches the target unit. An unconnected
+                // pair adds a critical warning and leaves RenderedEquationForExcel unset.
+                if (!SystemExtensions.LikeInsensitive(Unit, targetUnit))
                 {
                     if (!model.UnitsGraph.AreUnitsConnected_bln(Unit, targetUnit))
                     {
@@ -1292,7 +1291,7 @@ namespace telroRia
                     }
                     model.UnitsGraph.ConvertUnit(ref skippedValue, Unit, targetUnit, null, "");
                 }
-                if (!SystemExtensions.LikeInsensitive(DUnit, NameObj.ExcelDUnit))
+                if (!SystemExtensions.LikeInsensitive(DUnit, targetDUnit))
                 {
                     if (!model.UnitsGraph.AreUnitsConnected_bln(DUnit, targetDUnit))
                     {
@@ -1682,8 +1681,9 @@ namespace telroRia
                             }
                         }
                     }
-
-                    if (QUAVEZACollections.ItemExist_bln(model.Names, variableName))
+                    // An expanded wildcard name has its names already, so the lookups below are
+                    // for every other name.
+                    else if (QUAVEZACollections.ItemExist_bln(model.Names, variableName))
                     {
                         nameObj = (clseName)model.Names[variableName];
                         names.Add(nameObj);
@@ -1866,6 +1866,9 @@ namespace telroRia
                                 if (QUAVEZACollections.ItemExist_bln(model.Tags, tagName))
                                 {
                                     dynamic tag = model.Tags[tagName];
+                                    // A listed tag that does not carry the variable is passed over.
+                                    if (!QUAVEZACollections.ItemExist_bln((Collection)tag.Data, nameObj.Name))
+                                        continue;
                                     matchedNVU = (clseNVU)tag.Data[nameObj.Name];
                                     QUAVEZACollections.AddItemToCollection(found, matchedNVU, matchedNVU.ID(false), false, false);
                                 }

@@ -243,8 +243,7 @@ namespace telroRia
                     ExcelUnit = NewExcelUnit;
                 }
 
-                // The denominator falls back to "none" only in wording; the else branch below
-                // overwrites it, and leaves an empty string if DUnitsInUse is empty.
+                // The denominator falls back to "none", which stays when DUnitsInUse is empty.
                 ExcelDUnit = "none";
                 if (QUAVEZACollections.ItemExist_bln(DUnitsInUse, DefaultDUnit))
                 {
@@ -253,7 +252,7 @@ namespace telroRia
                 else
                 {
                     HowManyTimes = 0;
-                    string NewExcelUnit = "";
+                    string NewExcelUnit = ExcelDUnit;
                     foreach (Collection dUnitsInUse in DUnitsInUse)
                     {
                         ThisUnit = dUnitsInUse;

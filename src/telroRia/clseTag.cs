@@ -94,9 +94,6 @@ namespace telroRia
 			NVUCol = null;
 			foreach (clseNVU Nvu2 in (IEnumerable)Data) {
 				Nvu = Nvu2;
-				if (Operators.CompareString(Nvu.Name, "Description", false) == 0) {
-					Debugger.Break();
-				}
 				NVUCol = new Microsoft.VisualBasic.Collection();
 				Nvu.MakeJSONCol(NVUCol, UseCalcValues);
 				// With SetNodeType, each NVU entry is marked with nodetype "nvu" and its id.

@@ -49,7 +49,9 @@ namespace telroRia
                     }
 
 
-                    if (HierarchyNVU.Name.LikeInsensitive("DT *"))
+                    // A DT item whose owner names neither a child nor a parent page has no page to
+                    // link to.
+                    if (HierarchyNVU.Name.LikeInsensitive("DT *") && _WorkPage != null)
                     {
                         if (_IsParentPage)
                         {

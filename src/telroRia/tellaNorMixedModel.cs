@@ -169,7 +169,7 @@ namespace telroRia
                 if (Conversions.ToBoolean(cDemand["must-merge"]))
                     {
                     dPercent = Conversions.ToDouble(((Collection)cProductDemands[i])["demand-percent"]); // demand percent for product-center
-                    cProducts = (Collection)((Collection)ProductData["groups"])[Conversions.ToInteger(cDemand["main set"])];
+                    cProducts = (Collection)((Collection)ProductData["groups"])[Conversions.ToString(cDemand["main set"])];
                     if (!QUAVEZACollections.ItemExist_bln(MergesBySetID, (string)cProducts["id"]))
                         {
                         MergesBySetID.Add(new Collection(), Conversions.ToString(cProducts["id"]), null, null);
@@ -203,7 +203,7 @@ namespace telroRia
                         // 0.07 plus 0.03 qualifies.
                         if ((dCutoff - (dMergePerCum + dPercent) > .0001) || eVSMCalc.CompareDbl_bln(dCutoff, dMergePerCum + dPercent, 3))
                             {
-                            cProducts = (Collection)((Collection)ProductData["groups"])[Conversions.ToInteger(cDemand["main set"])];
+                            cProducts = (Collection)((Collection)ProductData["groups"])[Conversions.ToString(cDemand["main set"])];
                             if (!QUAVEZACollections.ItemExist_bln(MergesBySetID, (string)cProducts["id"]))
                                 {
                                 MergesBySetID.Add(new Collection(), Conversions.ToString(cProducts["id"]), null, null);

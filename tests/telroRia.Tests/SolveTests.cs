@@ -58,6 +58,10 @@ namespace telroRia.Tests
             Assert.Equal("6", Value(solved, "C1", "UCv"));
             Assert.Equal("4", Value(solved, "C1", "UPTSv"));
             Assert.Equal(5d / 60, double.Parse(Value(solved, "C1", "ConvV"), System.Globalization.CultureInfo.InvariantCulture), 12);
+
+            File.WriteAllText(Path.Combine(folder, "lts.xml"), File.ReadAllText(Path.Combine(folder, "sel.xml")).Replace("LTS(CT;min;0;SKIP;SUM;A1;C1)", "LTS(CT;min;0;SKIP;SUM;A1;C1;D1)"));
+            tellaNorQuick.ISolveMapFromXMLFile(Path.Combine(folder, "lts.xml"), Path.Combine(folder, "lts_SOLVED.xml"));
+            Assert.Equal("9", Value(XDocument.Load(Path.Combine(folder, "lts_SOLVED.xml")), "A1", "LTSv"));
         }
 
         [Fact]
@@ -104,6 +108,22 @@ namespace telroRia.Tests
 
             Assert.Contains("Missing tags property", output);
             Assert.False(File.Exists(Path.Combine(folder, "notags_SOLVED.xml")));
+        }
+
+        [Fact]
+        public void CircularEquationsAreReportedAsASolveFailure()
+        {
+            string folder = NewFolder("sample.xml");
+            string map = File.ReadAllText(Path.Combine(folder, "sample.xml"))
+                .Replace("MAX(ST(CT;min;0;SKIP),ST(Setup;min;0;SKIP))*2", "ST(Total;min;0;SKIP)*2")
+                .Replace("ST(CT;min;0;SKIP)+ST(Setup;min;0;SKIP)", "ST(Big;min;0;SKIP)+1");
+            File.WriteAllText(Path.Combine(folder, "circ.xml"), map);
+
+            Assert.Equal(0, Run(folder, "-f circ.xml -o circ_SOLVED.xml", out string output));
+
+            XElement root = XDocument.Load(Path.Combine(folder, "circ_SOLVED.xml")).Root;
+            Assert.Equal("True", (string)root.Element("solve-fail"));
+            Assert.StartsWith("wrnCircular reference found for variable:", (string)root.Element("solve-error"));
         }
 
         [Fact]

@@ -39,7 +39,8 @@ namespace telroRia.Tests
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
             using (Process process = Process.Start(start))
             {
-                output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
+                System.Threading.Tasks.Task<string> errors = process.StandardError.ReadToEndAsync();
+                output = process.StandardOutput.ReadToEnd() + errors.Result;
                 process.WaitForExit();
                 return process.ExitCode;
             }
