@@ -14,9 +14,9 @@ namespace telroRia
         public static bool g_bRunOK = false;
 
         /// <summary>
-        /// Scans from Start to the end of the string, using 1-based positions. Each OpenChar raises
-        /// the depth and each CloseChar at depth above zero lowers it. The result is -1 when no
-        /// CloseChar is found at depth zero.
+        /// Scans from Start toward the end of the string, using 1-based positions. Each OpenChar
+        /// raises the depth and each CloseChar at depth above zero lowers it. The result is the
+        /// first CloseChar at depth zero, or -1 when there is none.
         /// </summary>
         public static int FindCloseParen_lng(string Strg, int Start, string CloseChar = ")", string OpenChar = "(")
         {
