@@ -266,9 +266,8 @@ namespace telroRia
                     if (QUAVEZACollections.ItemExist_bln(UnitConvPathCache, CacheKey))
                     {
                         Conversion = (Convert.ToDouble(UnitConvValCache[CacheKey]));
-                        if (Path != null && UnitConvPathCache[CacheKey] is Microsoft.VisualBasic.Collection CachedPath)
-                            foreach (object CachedEdge in CachedPath)
-                                Path.Add(CachedEdge);
+                        if (Path != null && UnitConvPathCache[CacheKey] != null)
+                            QUAVEZACollections.PutCollectionItemsInAnotherCollection(UnitConvPathCache[CacheKey], Path);
                         PathStr = ((string)UnitConvStrCache[CacheKey]);
                         Found = ((bool)UnitConvFoundCache[CacheKey]);
                         return false;
