@@ -1,18 +1,16 @@
-using System.Runtime.CompilerServices;
-
 namespace Excel
 {
     /// <summary>
-    ///     指定对单元格区域的引用的风格。
+    ///     The style of references to a range of cells.
     /// </summary>
     public enum XlReferenceStyle
     {
         /// <summary>
-        ///     指定风格为 A1 引用。
+        ///     A1-style references.
         /// </summary>
         xlA1 = 1,
         /// <summary>
-        ///     指定风格为 R1C1 引用。
+        ///     R1C1-style references.
         /// </summary>
         xlR1C1 = -4150
     }

@@ -1,5 +1,3 @@
-using System.Runtime.CompilerServices;
-
 namespace Scripting
 {
     public enum IOMode
