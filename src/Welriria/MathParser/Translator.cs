@@ -23,9 +23,9 @@ namespace Welriria.MathParser
 		{
 			try
 			{
-				string res = this.res[key];
-				if (res == null) res = key;
-				return res;
+				string message = res[key];
+				if (message == null) message = key;
+				return message;
 			}
 			catch (Exception)
 			{
@@ -35,14 +35,14 @@ namespace Welriria.MathParser
 
 		public string getMessage(string key, string param)
 		{
-			string res = getMessage(key);
+			string message = getMessage(key);
 			// The text found is used as a composite format string with the parameter as {0}.
-			return string.Format(res, param);
+			return string.Format(message, param);
 		}
 		public string getMessage(string key, string param0, string param1)
 		{
-			string res = getMessage(key);
-			return string.Format(res, param0, param1);
+			string message = getMessage(key);
+			return string.Format(message, param0, param1);
 		}
 	}
 }

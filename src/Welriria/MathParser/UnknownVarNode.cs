@@ -24,14 +24,12 @@ namespace Welriria.MathParser
 
 		public override double GetValueAsDouble()
 		{
-			System.IConvertible valueObj = GetValue();
-			return MathParser.ToDouble(valueObj);
+			return MathParser.ToDouble(GetValue());
 		}
 
 		public override string GetValueAsString()
 		{
-			System.IConvertible valueObj = GetValue();
-			return MathParser.ToString(valueObj);
+			return MathParser.ToString(GetValue());
 		}
 
 		/// <summary>

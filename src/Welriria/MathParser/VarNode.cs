@@ -22,14 +22,12 @@ namespace Welriria.MathParser
 
 		public override double GetValueAsDouble()
 		{
-			System.IConvertible valueObj = pVar.GetRuntimeValue();
-			return MathParser.ToDouble(valueObj);
+			return MathParser.ToDouble(pVar.GetRuntimeValue());
 		}
 
 		public override string GetValueAsString()
 		{
-			System.IConvertible valueObj = pVar.GetRuntimeValue();
-			return MathParser.ToString(valueObj);
+			return MathParser.ToString(pVar.GetRuntimeValue());
 		}
 
 		/// <summary>

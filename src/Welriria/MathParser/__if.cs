@@ -6,9 +6,8 @@ namespace Welriria.MathParser
 	{
 		public System.IConvertible Run(IParameter[] p)
 		{
-			double firstParam = 0.0;
 			// Any nonzero condition is true. Only the chosen branch is evaluated.
-			return (p[0].GetValueAsDouble() != firstParam) ? p[1].GetValue() : p[2].GetValue();
+			return (p[0].GetValueAsDouble() != 0.0) ? p[1].GetValue() : p[2].GetValue();
 		}
 
 		public int GetNumberOfParams()
