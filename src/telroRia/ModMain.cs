@@ -38,12 +38,12 @@ namespace telroRia
                 cliText = "-f \"Z:/Users/sampleuser/Downloads/Project_Beta_Solver (1)_VSM.xml\" -o \"Z:/Users/sampleuser/Downloads/Project_Beta_Solver (1)_VSM_SOLVED.xml\" -trace false";
             }
             //This is where it has a chance to add its Property Name and Description into the global CommandArgs Collection
-            CommandArgs.Add((object)"-f is the input xml file path for a solve", (string)null, (object)null, (object)null);
-            CommandArgs.Add((object)"-o is the output xml file path for a solve", (string)null, (object)null, (object)null);
-            CommandArgs.Add((object)"-trace true will export a trace log of all calculations done in the solve", (string)null, (object)null, (object)null);
-            CommandArgs.Add((object)"-c is the input xml file path to compare to (compares against -f file)", (string)null, (object)null, (object)null);
-            CommandArgs.Add((object)"-folder is the input folder path for comparing a batch of xml files (visio-solved and vb6-solved)", (string)null, (object)null, (object)null);
-            CommandArgs.Add((object)"-r is the output txt file path for an xml comparison - listing failures in the comparison", (string)null, (object)null, (object)null);
+            CommandArgs.Add("-f is the input xml file path for a solve", null, null, null);
+            CommandArgs.Add("-o is the output xml file path for a solve", null, null, null);
+            CommandArgs.Add("-trace true will export a trace log of all calculations done in the solve", null, null, null);
+            CommandArgs.Add("-c is the input xml file path to compare to (compares against -f file)", null, null, null);
+            CommandArgs.Add("-folder is the input folder path for comparing a batch of xml files (visio-solved and vb6-solved)", null, null, null);
+            CommandArgs.Add("-r is the output txt file path for an xml comparison - listing failures in the comparison", null, null, null);
             //Need to convert the cli text and push into the Global variable for referencing anywhere else we need it in the dll
             Args = RetrieveCLIArguments(cliText);
             // Solve mode runs only when neither -c nor -folder is given; -folder wins over -c when
@@ -71,17 +71,17 @@ namespace telroRia
                         }
                     }
                 }
-                bool PopulatedMap = false;
+                bool ExportSolveTrace = false;
                 if (QUAVEZACollections.ItemExist_bln(Args, "trace"))
                 {
-                    PopulatedMap = SystemExtensions.ToBool(Args["trace"]);
+                    ExportSolveTrace = SystemExtensions.ToBool(Args["trace"]);
                 }
                 // The paths are saved before the solve and again after it, so they are stored even
                 // if the solve throws.
                 SaveSetting("telroRia", "General", "LastInput", InputToFullPath_str(SystemExtensions.ToStr(Args["f"])));
                 SaveSetting("telroRia", "General", "LastOutput", InputToFullPath_str(SystemExtensions.ToStr(Args["o"])));
                 // Trace is off unless -trace is given and converts to true.
-                tellaNorQuick.ISolveMapFromXMLFile(SystemExtensions.ToStr(Args["f"]), SystemExtensions.ToStr(Args["o"]), PopulatedMap);
+                tellaNorQuick.ISolveMapFromXMLFile(SystemExtensions.ToStr(Args["f"]), SystemExtensions.ToStr(Args["o"]), ExportSolveTrace);
                 SaveSetting("telroRia", "General", "LastInput", InputToFullPath_str(SystemExtensions.ToStr(Args["f"])));
                 SaveSetting("telroRia", "General", "LastOutput", InputToFullPath_str(SystemExtensions.ToStr(Args["o"])));
 
