@@ -15,10 +15,10 @@ namespace telroRia
         public static bool ISolveMapFromXMLFile(string XMLFile, string SolvedMapXMLPath, bool exportSolveTrace = false)
         {
             bool triggeredWarning = false;
-            bool prevEvAllowSolveExportValue = false;
+            bool prevFullSolveTrace = false;
             // The global trace flag is saved and set here, then put back after the solve, even
             // one that throws, so this call does not change later solves.
-            prevEvAllowSolveExportValue = eVSMCalc.gFullSolveTrace;
+            prevFullSolveTrace = eVSMCalc.gFullSolveTrace;
             eVSMCalc.gFullSolveTrace = exportSolveTrace;
             DOMDocument mapXML = new DOMDocument();
             clseMap MapObj = null;
@@ -38,7 +38,7 @@ namespace telroRia
             }
             finally
             {
-                eVSMCalc.gFullSolveTrace = prevEvAllowSolveExportValue;
+                eVSMCalc.gFullSolveTrace = prevFullSolveTrace;
             }
 
             QUAVEZAWindowUtils.CallDeallocate(MapObj);
@@ -217,8 +217,8 @@ namespace telroRia
                 eVSMNVUHideShow.AddKeyedProperty(prod, prod["main-set"], "main set");
                 prod.Remove("main-set");
                 eVSMNVUHideShow.AddKeyedProperty(prod, prodguid.ToStr(), "id");
-                Collection qz = (Collection)((Collection)Map.ProductData["groups"])[prod["main set"]];
-                QUAVEZACollections.AddItemToCollection((Collection)qz["productids"], prod["id"].ToStr(), prod["id"].ToStr());
+                Collection mainSet = (Collection)((Collection)Map.ProductData["groups"])[prod["main set"]];
+                QUAVEZACollections.AddItemToCollection((Collection)mainSet["productids"], prod["id"].ToStr(), prod["id"].ToStr());
             }
             // The "keys" lists are removed only after both loops, because both loops walk them.
             QUAVEZACollections.RemoveItemFromCollection((Collection)Map.ProductData["products"], "keys");
@@ -412,11 +412,11 @@ namespace telroRia
                                 TempNVU.Distribution.IsMultiList = true;
                                 TempNVU.Distribution.Name = "productlist";
 
-                                Collection pheta = null;
-                                foreach (object phetao in (Collection)nvuObj["product-values"])
+                                Collection productValue = null;
+                                foreach (object productValueItem in (Collection)nvuObj["product-values"])
                                 {
-                                    pheta = (Collection)phetao;
-                                    TempNVU.Distribution.SetValueForProduct(pheta["product"].ToStr(), pheta["value"].ToStr());
+                                    productValue = (Collection)productValueItem;
+                                    TempNVU.Distribution.SetValueForProduct(productValue["product"].ToStr(), productValue["value"].ToStr());
                                 }
                                 TempNVU.Distribution.ListVaryDefault = nvuObj["multi-product-default"].ToStr();
                             }
@@ -580,17 +580,17 @@ namespace telroRia
             }
             // A group's product-center is given as tag text and is replaced by the tag object when
             // that tag exists; an unknown name stays as text.
-            foreach (Collection prodsig in (Collection)Map.ProductData["groups"])
+            foreach (Collection productSet in (Collection)Map.ProductData["groups"])
             {
-                if (prodsig.ItemExist_bln("product-center") == true)
+                if (productSet.ItemExist_bln("product-center") == true)
                 {
-                    if (prodsig["product-center"].IsObject() == false)
+                    if (productSet["product-center"].IsObject() == false)
                     {
                         string temptag = "";
-                        temptag = prodsig["product-center"].ToStr();
+                        temptag = productSet["product-center"].ToStr();
                         if (Map.Tags.ItemExist_bln(temptag) == true)
                         {
-                            eVSMNVUHideShow.AddKeyedProperty(prodsig, Map.Tags[temptag], "product-center");
+                            eVSMNVUHideShow.AddKeyedProperty(productSet, Map.Tags[temptag], "product-center");
                         }
                     }
                 }
