@@ -664,17 +664,17 @@ public class clseMap : IDisposable {
 					// kept whole and only its pattern is recorded.
 					if (n.EquationStr.LikeInsensitive("*.RUnq*"))
 					{
-						string tt123 = n.EquationStr;
+						string equationStr = n.EquationStr;
 						int R_pos = 0;
 						int R_pos2 = 0;
 						// InStr is 1-based. Adding 5 to the position of ".RUnq(" lands on its "(".
 						// For "x.RUnq(abc)", R_pos is 7, R_pos2 is 11, and Mid(8, 3) gives "abc".
-						R_pos = tt123.InStr(".RUnq(", 1, StringComparison.CurrentCultureIgnoreCase) + 5;
-						R_pos2 = tt123.InStr(")", R_pos, StringComparison.CurrentCultureIgnoreCase);
-						string nname3 = "";
-						nname3 = tt123.Mid(R_pos + 1, R_pos2 - R_pos - 1);
+						R_pos = equationStr.InStr(".RUnq(", 1, StringComparison.CurrentCultureIgnoreCase) + 5;
+						R_pos2 = equationStr.InStr(")", R_pos, StringComparison.CurrentCultureIgnoreCase);
+						string pattern = "";
+						pattern = equationStr.Mid(R_pos + 1, R_pos2 - R_pos - 1);
 						
-						eVSMNVUHideShow.AddKeyedProperty(n.Properties, nname3, "GenerativeEquationPattern", true, false);
+						eVSMNVUHideShow.AddKeyedProperty(n.Properties, pattern, "GenerativeEquationPattern", true, false);
 						eVSMNVUHideShow.AddKeyedProperty(n.Properties, true, "IsGenerative", true, false);
 					} else if (n.EquationStr.LikeInsensitive("*RUNQ(*")) {
 						//strip the runq statements
@@ -777,7 +777,7 @@ public class clseMap : IDisposable {
 		string NUMEqnNameLower = "";
 		string NUMEqnRHS = "";
 		clseName n = null;
-		Collection tempy = null;
+		Collection equationParsed = null;
 		Collection VARelem = null;
 		clseName tn = null;
 		Collection modelnames = null;
@@ -813,16 +813,16 @@ public class clseMap : IDisposable {
 
 					if (!BlockParseEquationsForUnusedNames || n.Used) {
 					    string has_no_relevance_err_str = "";
-						tempy = n.EquationParsed;
+						equationParsed = n.EquationParsed;
 
 						// This parses the RHS only when no parsed form was stored earlier. Parse
 						// errors here are not reported.
-						if (tempy == null) {
-						    tempy = new Collection();
-						    Bill.bParseStringToCol(ref NUMEqnRHS, ref has_no_relevance_err_str, tempy, NUMObj, true, "");
+						if (equationParsed == null) {
+						    equationParsed = new Collection();
+						    Bill.bParseStringToCol(ref NUMEqnRHS, ref has_no_relevance_err_str, equationParsed, NUMObj, true, "");
 						}
 
-						foreach (Collection _tempForObj2 in tempy) {
+						foreach (Collection _tempForObj2 in equationParsed) {
 							VARelem = _tempForObj2;
 
 							if (VARelem["TYPE"].ToStr().LCase() == "FUNCTION".LCase() && QUAVEZACollections.ItemExist_bln(VARelem, "VARIABLE")) {
@@ -1199,18 +1199,18 @@ public class clseMap : IDisposable {
 		    {
 		        break;
 		    }
-	        bool eLE;    
-	        eLE = false;
-	        if (!eLE) {
-				if (!Calculate(ExcelSheetName, ref eLE)) {
+	        bool exitedDueToLoop;    
+	        exitedDueToLoop = false;
+	        if (!exitedDueToLoop) {
+				if (!Calculate(ExcelSheetName, ref exitedDueToLoop)) {
 		            if (!IdentifiedLongChain)
 		            {
 		                break;
 		            }
-		            Calculate(ExcelSheetName, ref eLE);
+		            Calculate(ExcelSheetName, ref exitedDueToLoop);
 		        }
 	        }
-	        if (!eLE) {
+	        if (!exitedDueToLoop) {
 	            break;
 	        }
 	        RunCalc = false;
