@@ -63,21 +63,21 @@ namespace telroRia
 			((dynamic)ColObj["upstream-pipe-rows"]).Add(new Microsoft.VisualBasic.Collection(), "keys");
 			((dynamic)ColObj["downstream-pipe-tags"]).Add(new Microsoft.VisualBasic.Collection(), "keys");
 			((dynamic)ColObj["upstream-pipe-tags"]).Add(new Microsoft.VisualBasic.Collection(), "keys");
-			Microsoft.VisualBasic.Collection TagArrowRow = null;
+			Microsoft.VisualBasic.Collection ProductEntry = null;
 			clseNVU Nvu = null;
 			Microsoft.VisualBasic.Collection NVUCol = default;
 			// Parent.ProductData must hold "products" and "groups" lists whose entries each carry
 			// an "id". Only those that pass through this node are exported, keyed by that id.
-			foreach (object TagArrowRow2 in (IEnumerable)Parent.ProductData["products"]) {
-				TagArrowRow = (Microsoft.VisualBasic.Collection)TagArrowRow2;
-				if (DoesProductGoThroughCenter_bln(Conversions.ToString(@TagArrowRow["id"]))) {
-					eVSMNVUHideShow.AddKeyedProperty((Microsoft.VisualBasic.Collection)ColObj["products"], TagArrowRow["id"], Conversions.ToString(@TagArrowRow["id"]), true, true);
+			foreach (object productItem in (IEnumerable)Parent.ProductData["products"]) {
+				ProductEntry = (Microsoft.VisualBasic.Collection)productItem;
+				if (DoesProductGoThroughCenter_bln(Conversions.ToString(ProductEntry["id"]))) {
+					eVSMNVUHideShow.AddKeyedProperty((Microsoft.VisualBasic.Collection)ColObj["products"], ProductEntry["id"], Conversions.ToString(ProductEntry["id"]), true, true);
 				}
 			}
-			foreach (object TagArrowRow3 in (IEnumerable)Parent.ProductData["groups"]) {
-				TagArrowRow = (Microsoft.VisualBasic.Collection)TagArrowRow3;
-				if (DoesProductGoThroughCenter_bln(Conversions.ToString(@TagArrowRow["id"]))) {
-					eVSMNVUHideShow.AddKeyedProperty((Microsoft.VisualBasic.Collection)ColObj["product-sets"], TagArrowRow["id"], Conversions.ToString(@TagArrowRow["id"]), true, true);
+			foreach (object groupItem in (IEnumerable)Parent.ProductData["groups"]) {
+				ProductEntry = (Microsoft.VisualBasic.Collection)groupItem;
+				if (DoesProductGoThroughCenter_bln(Conversions.ToString(ProductEntry["id"]))) {
+					eVSMNVUHideShow.AddKeyedProperty((Microsoft.VisualBasic.Collection)ColObj["product-sets"], ProductEntry["id"], Conversions.ToString(ProductEntry["id"]), true, true);
 				}
 			}
 			((dynamic)ColObj["properties"]).Add(new Microsoft.VisualBasic.Collection(), "keys");
@@ -122,7 +122,7 @@ namespace telroRia
 			}
 			Nvu = null;
 			NVUCol = null;
-			TagArrowRow = null;
+			ProductEntry = null;
 			return false;
 		}
 		

@@ -28,7 +28,7 @@ namespace telroRia
 			}
 			string key = "";
 			Collection innerCol = null;
-			Collection innerColy = null;
+			Collection innerColCopy = null;
 			foreach (string key_key in ((IEnumerable)Col["keys"]))
 			{
 				key = key_key;
@@ -58,7 +58,7 @@ namespace telroRia
 					else if (CopySubCols)
 					{
 						innerCol = (Collection)Col[key];
-						innerColy = new Collection();
+						innerColCopy = new Collection();
 						// A sub collection without a proper "keys" collection is copied item by
 						// item. This still produces an entry, so an empty one comes out as "key":
 						// {}.
@@ -66,20 +66,20 @@ namespace telroRia
 						{
 							if (innerCol["keys"] is Collection)
 							{
-								eVSMNVUHideShow.CopyKeyedCollection(innerCol, innerColy, false, true, true);
+								eVSMNVUHideShow.CopyKeyedCollection(innerCol, innerColCopy, false, true, true);
 							}
 							else
 							{ //No keys set so number... has to become "key": {}
-								QUAVEZACollections.PutCollectionItemsInAnotherCollection(innerCol, innerColy, "", false, false, false);
+								QUAVEZACollections.PutCollectionItemsInAnotherCollection(innerCol, innerColCopy, "", false, false, false);
 							}
 						}
 						else
 						{
-							QUAVEZACollections.PutCollectionItemsInAnotherCollection(innerCol, innerColy, "", false, false, false);
+							QUAVEZACollections.PutCollectionItemsInAnotherCollection(innerCol, innerColCopy, "", false, false, false);
 						}
 						// The key "keys" is added the established way, so it is not listed in the
 						// copy's own key set again.
-						eVSMNVUHideShow.AddKeyedProperty(Copy, innerColy, SystemExtensions.ToStr(key), true, string.Compare(key, "keys", true) != 0);
+						eVSMNVUHideShow.AddKeyedProperty(Copy, innerColCopy, SystemExtensions.ToStr(key), true, string.Compare(key, "keys", true) != 0);
 					}
 				}
 			}
@@ -89,7 +89,7 @@ namespace telroRia
 			}
 
 			innerCol = null;
-			innerColy = null;
+			innerColCopy = null;
 
 			return CopyKeyedCollection;
 		}
@@ -133,7 +133,7 @@ namespace telroRia
 			bool XMLNodeToCol = false;
 			Collection KeyedCol = null;
 			KeyedCol = new Collection();
-			string Tester;
+			string NameAttr;
 			foreach (IXMLDOMNode ChildItem in FromNode.childNodes)
 			{
 				// A comment or processing instruction among the elements is passed over.
@@ -192,11 +192,11 @@ namespace telroRia
 			}
 			// The name attribute keys the child collection first, then id, then the element name.
 			// Sibling elements with the same name and no name or id overwrite one another.
-			Tester = GetAttributeText(FromNode, "name");
+			NameAttr = GetAttributeText(FromNode, "name");
 			//This does two things - we know that the name attribute converted will be two things identical while many attributes are not and also we don't want the parent name used
-			if (Tester != string.Empty)
+			if (NameAttr != string.Empty)
 			{
-				AddKeyedProperty(ColObj, KeyedCol, Tester);
+				AddKeyedProperty(ColObj, KeyedCol, NameAttr);
 			}
 			else if (GetAttributeText(FromNode, "id") != string.Empty)
 			{
