@@ -62,8 +62,7 @@ namespace telroRia
 		}
 		public object Item()
 		{
-			object tempItem = null;
-			return tempItem;
+			return null;
 		}
 
 		private bool _disposed = false;

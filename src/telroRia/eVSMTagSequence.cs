@@ -502,8 +502,7 @@ namespace telroRia
                 }
             }
 
-            bool @do = false;
-            return @do;
+            return false;
         }
 
         public static bool PutCollectionItemsInAnotherCollection(object SrcCol, Collection DestCol, string KeyProp = "", bool DoDupCheck = false, bool AddPropNotItem = false, bool AddAsKeyedProp = false)
