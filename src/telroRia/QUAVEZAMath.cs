@@ -73,11 +73,10 @@ public static class QUAVEZAMath
 			Microsoft.VisualBasic.Collection SortedHeapSortCollection_col = new Microsoft.VisualBasic.Collection();
 			foreach (int I in Index)
 			{
-                var aa = I;
-                SortedHeapSortCollection_col.Add(Arr[aa.ToInt()], null);
+                SortedHeapSortCollection_col.Add(Arr[I], null);
 				if (! object.ReferenceEquals(SortedIndices, null))
 				{
-					SortedIndices.Add(aa.ToInt() + 1);
+					SortedIndices.Add(I + 1);
 				}
 			}
 			

@@ -719,18 +719,14 @@ namespace telroRia
 			// Cuts the links between nodes and edges in both directions. Afterwards the graph
 			// cannot be searched, because nodes have no edge lists and edges have no ends. Always
 			// returns false.
-			foreach (clsUnitNode resrc_loopVariable in Units)
+			foreach (clsUnitNode UnitNode in Units)
 			{
-				var resrc = resrc_loopVariable;
-
-				resrc.Edges = null;
+				UnitNode.Edges = null;
 			}
-			foreach (clsUnitEdge resrc_loopVariable in Edges)
+			foreach (clsUnitEdge Edge in Edges)
 			{
-				var resrc = resrc_loopVariable;
-
-				resrc.FromUnit = null;
-				resrc.ToUnit = null;
+				Edge.FromUnit = null;
+				Edge.ToUnit = null;
 			}
 
 			return default;
