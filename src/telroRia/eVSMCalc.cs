@@ -69,7 +69,7 @@ namespace telroRia
             xStr = ReplaceMult_str(tStr, " ", (char)13, (char)11, (char)12, (char)9, (char)10);
             // The cut to 30 characters happens before quotes are removed, so the result can be
             // shorter than 30.
-            tStr = Strings.Left(xStr.TrimB(), 30).TrimB();
+            tStr = Strings.Left(xStr.TrimB(), DecisionConstants.MaxVariableLength).TrimB();
             tStr = tStr.ReplaceStr(SystemExtensions.Char(34), "", 1, -1, System.StringComparison.CurrentCulture).TrimB();
             ClearString_str = tStr.ReplaceStr("  ", " ", 1, -1, System.StringComparison.CurrentCulture);
             // Two passes of halving double spaces reduce a run of up to four spaces to one, e.g.
